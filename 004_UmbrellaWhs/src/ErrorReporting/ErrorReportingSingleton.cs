@@ -6,7 +6,7 @@ using ErrorReportingWCF = Instances.Contracts.ErrorInfo;
 using System.Xml;
 using System.Xml.Serialization;
 using Umbrella.Whs.Properties;
-using Umbrella.Net.Contracts;
+using Instances.Contracts;
 using System.ServiceModel;
 using System.Diagnostics;
 using log4net;
@@ -45,7 +45,7 @@ namespace Umbrella.Whs.ErrorReporting
 		private readonly ILog _log = LogManager.GetLogger("ErrorReporting");
 
 		public static readonly string ErrorReportingBaseDirPath =
-		Constants.ApplicationFolderDuplicatedPath + "\\Errors\\";
+		Constants.ApplicationFolderDuplicatedPath + "/Errors/";
 		private readonly DirectoryInfo _baseDir = new DirectoryInfo(ErrorReportingBaseDirPath);
 
 		private Queue<ErrorInfo> _unsavedErrors = new Queue<ErrorInfo>();
@@ -237,7 +237,7 @@ namespace Umbrella.Whs.ErrorReporting
 					}
 
 					// send error to service
-					using (UmbrellaServiceClientFactory factory = new UmbrellaServiceClientFactory())
+					using (InstancesServiceClientFactory factory = new InstancesServiceClientFactory())
 					{
 						factory
 							.CreateChannel()

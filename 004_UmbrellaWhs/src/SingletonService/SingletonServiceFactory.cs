@@ -3,7 +3,7 @@ using System.ServiceModel;
 using System.ServiceProcess;
 using log4net;
 using Umbrella.Whs.Properties;
-using Umbrella.Net.Contracts;
+using Instances.Contracts;
 
 namespace Umbrella.Whs.SingletonService
 {

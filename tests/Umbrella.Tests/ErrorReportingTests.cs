@@ -1,0 +1,73 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Threading;
+using Instances.Standin;
+using log4net;
+using Umbrella.Whs.ErrorReporting;
+using Umbrella.Whs.Logging;
+using Xunit;
+
+namespace Umbrella.Tests
+{
+   public class ErrorReportingTests
+   {
+      public ErrorReportingTests() { Standins.Init(); }
+
+      public static void ConfigureLogging(string name)
+      {
+         try { LogFactory.Configure(name); }
+         catch (NullReferenceException) { } // the test host has no entry assembly to report the version of
+      }
+
+      static void WaitFor(Func<bool> condition, string what)
+      {
+         for (int i = 0; i < 150 && !condition(); i++) Thread.Sleep(100);
+         Assert.True(condition(), what);
+      }
+
+      [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
+      static void ThrowingMethod() { throw new InvalidTimeZoneException("thrown for the test"); }
+
+      [Fact]
+      public void ErrorsArePersistedOncePerHashAndSubmitted()
+      {
+         ConfigureLogging("Addin");
+         var errors = ErrorReportingSingleton.Instance;
+         var dir = new DirectoryInfo(ErrorReportingSingleton.ErrorReportingBaseDirPath);
+         Exception thrown = null;
+         try { ThrowingMethod(); } catch (Exception ex) { thrown = ex; }
+         var report = new ErrorReportingSingleton.ErrorInfo { ClassName = typeof(ErrorReportingTests).FullName, MethodName = "ThrowingMethod", ErrorType = "InvalidTimeZoneException" };
+         errors.AddException(thrown);
+         errors.AddException(thrown);
+         LogManager.GetLogger(typeof(ErrorReportingTests)).Error("logged for the test");
+         LogManager.GetLogger(typeof(ErrorReportingTests)).Warn("only a warning");
+         var logged = new ErrorReportingSingleton.ErrorInfo { ClassName = typeof(ErrorReportingTests).FullName, MethodName = "ErrorsArePersistedOncePerHashAndSubmitted", ErrorType = "LoggingEvent" };
+
+         WaitFor(() => File.Exists(Path.Combine(dir.FullName, report.PersitedErrorFilename)) && File.Exists(Path.Combine(dir.FullName, logged.PersitedErrorFilename)), "errors persisted");
+         Assert.Equal(1, dir.GetFiles(report.PersitedErrorFilename).Length);
+
+         var progress = new List<int>();
+         ErrorReportingSingleton.OnErrorSubmittedDelegate onSubmitted = (e, index, total) => { lock (progress) progress.Add(index); };
+         errors.OnErrorSubmitted += onSubmitted;
+         try
+         {
+            errors.StartSubmittingErrors();
+            WaitFor(() => !File.Exists(Path.Combine(dir.FullName, report.PersitedErrorFilename)) && !File.Exists(Path.Combine(dir.FullName, logged.PersitedErrorFilename)), "errors submitted");
+            errors.StopSubmittingErrors(true);
+         }
+         finally { errors.OnErrorSubmitted -= onSubmitted; }
+
+         var stored = InstancesStandin.ReadStoredErrors(Standins.Store);
+         Assert.Contains(stored, e => e.ErrorHash == report.ErrorHash && e.Message == "thrown for the test");
+         Assert.Contains(stored, e => e.ErrorHash == logged.ErrorHash && e.Message == "logged for the test");
+         Assert.DoesNotContain(stored, e => e.Message == "only a warning");
+         lock (progress)
+         {
+            Assert.Equal(0, progress[0]);
+            Assert.Contains(2, progress);
+         }
+      }
+   }
+}

@@ -1,0 +1,53 @@
+using System;
+using System.IO;
+using Instances.Contracts;
+using Instances.Standin;
+
+namespace Umbrella.Tests
+{
+   /// <summary>
+   /// Points the stand-ins at a fresh folder of this test run and starts the Instances stand-in at
+   /// the endpoint that App.config names.
+   /// </summary>
+   public static class Standins
+   {
+      public static readonly string Root = Path.Combine(Path.GetTempPath(), "umbrella-tests-" + Guid.NewGuid().ToString("N"));
+      public static readonly string Store = Path.Combine(Root, "instances-store");
+      public static readonly string ReleasesFile = Path.Combine(Root, "releases.xml");
+      static InstancesStandin _instances;
+
+      public static void Init()
+      {
+         lock (Store)
+         {
+            if (_instances != null) return;
+            Environment.SetEnvironmentVariable("WHS_ROOT", Path.Combine(Root, "whs"));
+            Environment.SetEnvironmentVariable("SERVICES_DIR", Path.Combine(Root, "services"));
+            Directory.CreateDirectory(Path.Combine(Root, "whs"));
+            Directory.CreateDirectory(Path.Combine(Root, "services"));
+            Directory.SetCurrentDirectory(AppDomain.CurrentDomain.BaseDirectory);
+            WriteReleases();
+            // The test host has no entry assembly, so mono reads no .config for ApplicationSettingsBase:
+            // the settings that a run's .config would carry are set here.
+            SetSetting(typeof(InstancesServiceClientFactory), "Instances.Contracts.Properties.Settings", "InstancesServiceEndpoint", "http://127.0.0.1:38190/Instances/Services/Instances.svc");
+            var whs = Umbrella.Whs.Properties.Settings.Default;
+            whs["SingletonServiceEndpoint"] = "net.tcp://localhost:38191/Umbrella/SingletonService";
+            whs["SingeltonServiceStartStopTimeout"] = TimeSpan.FromSeconds(30);
+            whs["MinUserRecognizeSeconds"] = TimeSpan.FromSeconds(0.5);
+            whs["ErrorReportingFilterIntervalSeconds"] = whs["ErrorReportingPersistIntervalSeconds"] = whs["ErrorReportingSubmitIntervalSeconds"] = 1;
+            _instances = new InstancesStandin("http://127.0.0.1:38190/Instances/", ReleasesFile, Store);
+         }
+      }
+
+      public static void SetSetting(Type typeInAssembly, string settingsClass, string name, object value)
+      {
+         var settings = (System.Configuration.ApplicationSettingsBase)typeInAssembly.Assembly.GetType(settingsClass).GetProperty("Default").GetValue(null);
+         settings[name] = value;
+      }
+
+      public static void WriteReleases(params ReleaseInfo[] releases)
+      {
+         using (var f = File.Create(ReleasesFile)) InstancesStandin.ReleasesSerializer.Serialize(f, releases);
+      }
+   }
+}
