@@ -2,7 +2,6 @@ using System;
 using System.Threading;
 using Instances.Contracts;
 using Microsoft.HomeServer.SDK.Interop.v1;
-using Umbrella.Net.Contracts;
 using Umbrella.Whs.Properties;
 using Umbrella.Whs.Service.Properties;
 
@@ -104,20 +103,20 @@ namespace Umbrella.Whs.Service
 					if(_log.IsDebugEnabled)
 					{
 						_log.DebugFormat("Checking for update for {0} (#{1})...", UmbrellaVersion.Version,
-										 UmbrellaVersion.InternalVersionNumber); 
+										 UmbrellaVersion.VersionId); 
 					}
-					using (var client = new UmbrellaServiceClientFactory())
+					using (var client = new InstancesServiceClientFactory())
 					{
 						LatestVersionQuery q = new LatestVersionQuery
 						                       	{
 						                       		ProductId = UmbrellaVersion.ProductId,
-						                       		CurrentVersionId = UmbrellaVersion.InternalVersionNumber,
+						                       		CurrentVersionId = UmbrellaVersion.VersionId,
 						                       		InstanceId = UmbrellaRegistry.GetInstanceId()
 						                       	};
-						UmbrellaReleaseInfo ri = client.CreateChannel().GetLatestVersion(q);
+						ReleaseInfo ri = client.CreateChannel().GetLatestVersion(q);
 						// Only a strictly higher release id counts. An equal or older one clears
 						// NewVersion.
-						NewVersion = ri.ReleaseId > UmbrellaVersion.InternalVersionNumber ? ri : null;
+						NewVersion = ri.ReleaseId > UmbrellaVersion.VersionId ? ri : null;
 					}
 					// Reached only after a successful query, so a failed check leaves LastCheck
 					// and the notification unchanged.
@@ -137,8 +136,8 @@ namespace Umbrella.Whs.Service
 						_log.Info("Update found: " + NewVersion.VersionString);
 
 						// The resource strings take the version string as {0}.
-						_notification.Title = string.Format(Resources.txtUpdateAvailableNotificationTitle, NewVersion.VersionString);
-						_notification.Description = string.Format(Resources.txtUpdateAvailableNotificationDesc, NewVersion.VersionString);
+						_notification.Title = string.Format(Properties.Resources.txtUpdateAvailableNotificationTitle, NewVersion.VersionString);
+						_notification.Description = string.Format(Properties.Resources.txtUpdateAvailableNotificationDesc, NewVersion.VersionString);
 						
 						_notification.ShowNotifcation();
 					}

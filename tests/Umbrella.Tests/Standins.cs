@@ -11,6 +11,7 @@ namespace Umbrella.Tests
    /// </summary>
    public static class Standins
    {
+      public static readonly string RepoDir = Path.GetFullPath(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "../../../../.."));
       public static readonly string Root = Path.Combine(Path.GetTempPath(), "umbrella-tests-" + Guid.NewGuid().ToString("N"));
       public static readonly string Store = Path.Combine(Root, "instances-store");
       public static readonly string ReleasesFile = Path.Combine(Root, "releases.xml");
@@ -26,16 +27,16 @@ namespace Umbrella.Tests
             Directory.CreateDirectory(Path.Combine(Root, "whs"));
             Directory.CreateDirectory(Path.Combine(Root, "services"));
             Directory.SetCurrentDirectory(AppDomain.CurrentDomain.BaseDirectory);
+            Environment.SetEnvironmentVariable("UMBRELLA_SERVICE_DIR", AppDomain.CurrentDomain.BaseDirectory.Replace(Path.Combine("tests", "Umbrella.Tests"), "005_UmbrellaWhsService"));
             WriteReleases();
             // The test host has no entry assembly, so mono reads no .config for ApplicationSettingsBase:
             // the settings that a run's .config would carry are set here.
-            SetSetting(typeof(InstancesServiceClientFactory), "Instances.Contracts.Properties.Settings", "InstancesServiceEndpoint", "http://127.0.0.1:38190/Instances/Services/Instances.svc");
+            SetSetting(typeof(InstancesServiceClientFactory), "Instances.Contracts.Properties.Settings", "InstancesServiceEndpoint", "http://127.0.0.1:38090/Instances/Services/Instances.svc");
             var whs = Umbrella.Whs.Properties.Settings.Default;
-            whs["SingletonServiceEndpoint"] = "net.tcp://localhost:38191/Umbrella/SingletonService";
             whs["SingeltonServiceStartStopTimeout"] = TimeSpan.FromSeconds(30);
             whs["MinUserRecognizeSeconds"] = TimeSpan.FromSeconds(0.5);
             whs["ErrorReportingFilterIntervalSeconds"] = whs["ErrorReportingPersistIntervalSeconds"] = whs["ErrorReportingSubmitIntervalSeconds"] = 1;
-            _instances = new InstancesStandin("http://127.0.0.1:38190/Instances/", ReleasesFile, Store);
+            _instances = new InstancesStandin("http://127.0.0.1:38090/Instances/", ReleasesFile, Store);
          }
       }
 

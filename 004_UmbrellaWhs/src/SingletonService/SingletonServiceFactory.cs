@@ -100,6 +100,19 @@ namespace Umbrella.Whs.SingletonService
 
       public SingletonServiceFactory()
       {
+         EndpointAddress address = new EndpointAddress(new Uri(Settings.Default.SingletonServiceEndpoint));
+
+         _factory = new ChannelFactory<ISingletonService>(CreateBinding(), address);
+         _factory.Faulted += new EventHandler(factory_Faulted);
+         // Opened in the constructor, so an invalid endpoint setting fails construction.
+         _factory.Open();
+      }
+
+      /// <summary>
+      /// The binding of the client and of the service that hosts ISingletonService.
+      /// </summary>
+      public static NetTcpBinding CreateBinding()
+      {
          NetTcpBinding b = new NetTcpBinding();
          // 1 MB message limit and 8 MB buffer pool; streamed transfer lets larger bodies pass as
          // streams.
@@ -111,13 +124,7 @@ namespace Umbrella.Whs.SingletonService
          b.ReceiveTimeout = new TimeSpan(0, 10, 0);
          b.SendTimeout = new TimeSpan(0, 10, 0);
          b.TransferMode = TransferMode.Streamed;
-
-         EndpointAddress address = new EndpointAddress(new Uri(Settings.Default.SingletonServiceEndpoint));
-
-         _factory = new ChannelFactory<ISingletonService>(b, address);
-         _factory.Faulted += new EventHandler(factory_Faulted);
-         // Opened in the constructor, so an invalid endpoint setting fails construction.
-         _factory.Open();
+         return b;
       }
 
       void factory_Faulted(object sender, EventArgs e)
