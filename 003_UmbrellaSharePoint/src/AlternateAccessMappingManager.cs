@@ -1,6 +1,7 @@
 using Microsoft.HomeServer.SDK.Interop.v1;
 using Microsoft.SharePoint.Administration;
 using System;
+using System.Linq;
 using sp = Microsoft.SharePoint.Administration;
 using Umbrella.Whs.Properties;
 using log4net;
@@ -32,11 +33,19 @@ namespace Umbrella.SharePoint
                     _log.Info("No domain name set; removing mapping...");
                     foreach (SPAlternateUrlCollection coll in Farm.AlternateUrlCollections)
                     {
+                        RemoveInternetUrls(coll);
+                        coll.Update();
                     }
                 }
                 else
                 {
                     _log.Info("Domain name: " + domainName + " ; updating mapping...");
+                    var website = new WebsiteManager();
+                    SPAlternateUrlCollection urls = website.GetUmbrellaWebApplication().AlternateUrls;
+                    RemoveInternetUrls(urls);
+                    urls.Add(new SPAlternateUrl(website.UmbrellaDomainUrl, SPUrlZone.Internet));
+                    urls.Add(new SPAlternateUrl(website.UmbrellaDomainUrlSecured, SPUrlZone.Internet));
+                    urls.Update();
                 }
 
                 _log.Info("Updated SharePoint alternate access mapping");
@@ -46,6 +55,12 @@ namespace Umbrella.SharePoint
                 _log.Error("Failed to update alternate access mapping", ex);
                 throw;
             }
+        }
+
+        private static void RemoveInternetUrls(SPAlternateUrlCollection coll)
+        {
+            foreach (SPAlternateUrl url in coll.Where(u => u.UrlZone == SPUrlZone.Internet).ToList())
+                coll.Delete(url);
         }
 
         public AlternateAccessMappingManager()

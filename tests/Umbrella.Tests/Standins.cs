@@ -24,6 +24,8 @@ namespace Umbrella.Tests
             if (_instances != null) return;
             Environment.SetEnvironmentVariable("WHS_ROOT", Path.Combine(Root, "whs"));
             Environment.SetEnvironmentVariable("SERVICES_DIR", Path.Combine(Root, "services"));
+            Environment.SetEnvironmentVariable("LOCAL_ACCOUNTS", Path.Combine(Root, "local-accounts.xml"));
+            Environment.SetEnvironmentVariable("PATH", Path.Combine(RepoDir, "stubs", "commands") + Path.PathSeparator + Environment.GetEnvironmentVariable("PATH"));
             Directory.CreateDirectory(Path.Combine(Root, "whs"));
             Directory.CreateDirectory(Path.Combine(Root, "services"));
             Directory.SetCurrentDirectory(AppDomain.CurrentDomain.BaseDirectory);
@@ -35,6 +37,8 @@ namespace Umbrella.Tests
             var whs = Umbrella.Whs.Properties.Settings.Default;
             whs["SingeltonServiceStartStopTimeout"] = TimeSpan.FromSeconds(30);
             whs["MinUserRecognizeSeconds"] = TimeSpan.FromSeconds(0.5);
+            Umbrella.SharePoint.Properties.Settings.Default["PsConfigPath"] = Path.Combine(RepoDir, "stubs", "commands", "psconfig");
+            Umbrella.SharePoint.Properties.Settings.Default["StsAdmPath"] = Path.Combine(RepoDir, "stubs", "commands", "stsadm");
             whs["ErrorReportingFilterIntervalSeconds"] = whs["ErrorReportingPersistIntervalSeconds"] = whs["ErrorReportingSubmitIntervalSeconds"] = 1;
             _instances = new InstancesStandin("http://127.0.0.1:38090/Instances/", ReleasesFile, Store);
          }
