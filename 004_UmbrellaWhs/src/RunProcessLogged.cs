@@ -46,6 +46,11 @@ namespace Umbrella.Whs
             // "C:\tools\setup.exe" the name is "Umbrella.Whs.RunProcessLogged#setup".
             _log = LogManager.GetLogger(GetType().FullName + "#" + Path.GetFileNameWithoutExtension(exeFile));
         }
+
+        public RunProcessLogged(string exeFile, string arguments)
+            : this(exeFile, arguments, null)
+        {
+        }
         #endregion Startup
 
         public void Run()

@@ -7,15 +7,7 @@ using log4net;
 using Umbrella.SharePoint;
 
 using Microsoft.HomeServer.Controls;
-using Microsoft.HomeServer.UI;
-using Microsoft.HomeServer.KnownFolders;
-using Microsoft.HomeServer.KnownFolders.Manager;
-using Microsoft.HomeServer.KnownFolders.Ext;
-using Microsoft.HomeServer.SDK;
-using Microsoft.HomeServer.Controls.UI;
-using Microsoft.HomeServer.Common.Client;
 
-using Contracts = Umbrella.SharePoint.WhsAddIn.Contracts;
 using WcfFao = Umbrella.Whs.SingletonService;
 
 namespace Umbrella.Whs.WhsAddin.SettingsControls
@@ -79,7 +71,7 @@ namespace Umbrella.Whs.WhsAddin.SettingsControls
 
                     if (erStatus.IsSubmitting) {
                         statusImage.Image = Properties.Resources.imgProgressAnim;
-                        statusLabel.Text = string.Format(Properties.Resources.txtErrorReportingStatusIdle, erStatus.Unsubmitted, erStatus.Submitted, erStatus.Progress);
+                        statusLabel.Text = string.Format(Properties.Resources.txtErrorReportingStatusSubmitting, erStatus.Unsubmitted, erStatus.Submitted, erStatus.Progress);
                     } else {
                         if (erStatus.Unsubmitted > 0) {
                             statusImage.Image = CommonImages.StatusAtRisk24;

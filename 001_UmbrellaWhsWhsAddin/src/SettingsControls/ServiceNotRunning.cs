@@ -2,7 +2,6 @@ using System;
 using System.Windows.Forms;
 using System.ComponentModel;
 using log4net;
-using HomeServerExt;
 using Microsoft.HomeServer.Controls;
 using Umbrella.Whs.WhsAddin.Properties;
 using Umbrella.Whs.SingletonService;

@@ -5,15 +5,7 @@ using log4net;
 using Umbrella.SharePoint;
 
 using Microsoft.HomeServer.Controls;
-using Microsoft.HomeServer.UI;
-using Microsoft.HomeServer.KnownFolders;
-using Microsoft.HomeServer.KnownFolders.Manager;
-using Microsoft.HomeServer.KnownFolders.Ext;
-using Microsoft.HomeServer.SDK;
-using Microsoft.HomeServer.Controls.UI;
-using Microsoft.HomeServer.Common.Client;
 
-using Contracts = Umbrella.SharePoint.WhsAddIn.Contracts;
 using WcfFao = Umbrella.Whs.SingletonService;
 using System.ComponentModel;
 

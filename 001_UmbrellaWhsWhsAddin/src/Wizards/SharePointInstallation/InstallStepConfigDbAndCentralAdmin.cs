@@ -40,7 +40,7 @@ namespace Umbrella.Whs.WhsAddin.Wizards.SharePointInstallation
 
         #region Helpers
 
-        private static string EscapeArgument(string value)
+        internal static string EscapeArgument(string value)
         {
             // A null value passes through unchanged, so String.Format writes an empty argument.
             if (value == null)

@@ -2,10 +2,7 @@
 using System;
 using System.IO;
 using Instances.Contracts;
-using Instances.Contracts.Interfaces;
-using Umbrella.Net.Contracts;
 using Umbrella.SharePoint;
-using Umbrella.Utilities;
 #endregion 
 namespace Umbrella.Whs.WhsAddin.Wizards.SharePointInstallation {
     class InstallStepSharePointSetup : IInstallStep {

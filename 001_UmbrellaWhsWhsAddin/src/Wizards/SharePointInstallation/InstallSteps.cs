@@ -82,4 +82,95 @@ namespace Umbrella.Whs.WhsAddin.Wizards.SharePointInstallation
             proc.Run();
         }
     }
+
+    /// <summary>
+    /// Creates the SharePoint service account unless it exists.
+    /// </summary>
+    class InstallStepCreateServiceAccount : IInstallStep
+    {
+        public string Title
+        {
+            get { return Resources.txtCreatingServiceAccount; }
+        }
+
+        public int Weight
+        {
+            get { return 5; }
+        }
+
+        public void PerformInstall()
+        {
+            if (!SharePointServiceAccount.Exists())
+                SharePointServiceAccount.Create();
+        }
+    }
+
+    /// <summary>
+    /// Installs and registers SharePoint's services on the server.
+    /// </summary>
+    class InstallStepInstallServices : IInstallStep
+    {
+        public string Title
+        {
+            get { return Resources.txtInstallingServices; }
+        }
+
+        public int Weight
+        {
+            get { return 40; }
+        }
+
+        public void PerformInstall()
+        {
+            var proc = new RunPsConfig("-cmd services -install");
+            proc.Run();
+        }
+    }
+
+    /// <summary>
+    /// Starts the search service, running as the SharePoint service account.
+    /// </summary>
+    class InstallStepConfigureSearch : IInstallStep
+    {
+        public string Title
+        {
+            get { return Resources.txtConfiguringSearch; }
+        }
+
+        public int Weight
+        {
+            get { return 20; }
+        }
+
+        public void PerformInstall()
+        {
+            var account = SharePointServiceAccount.Load();
+            var proc = new RunProcessLogged(Umbrella.SharePoint.Properties.Settings.Default.StsAdmPath,
+                string.Format("-o spsearch -action start -farmserviceaccount \"{0}\" -farmservicepassword \"{1}\"",
+                    InstallStepConfigDbAndCentralAdmin.EscapeArgument(account.UserName),
+                    InstallStepConfigDbAndCentralAdmin.EscapeArgument(account.Password.ToClrString())));
+            proc.Run();
+        }
+    }
+
+    /// <summary>
+    /// Deletes the installation temp folder with the downloaded and unpacked packages.
+    /// </summary>
+    class InstallStepCleanupTemp : IInstallStep
+    {
+        public string Title
+        {
+            get { return Resources.txtCleaningUpTemporaryFiles; }
+        }
+
+        public int Weight
+        {
+            get { return 5; }
+        }
+
+        public void PerformInstall()
+        {
+            new InstallationManager().CleanupInstallationTempDir();
+        }
+    }
 }

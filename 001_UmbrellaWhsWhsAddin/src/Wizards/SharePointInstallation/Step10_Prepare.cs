@@ -4,7 +4,6 @@ using System.Windows.Forms;
 using System.ComponentModel;
 using System.IO;
 using Instances.Contracts;
-using Umbrella.Net.Contracts;
 using Umbrella.Whs.WhsAddin.Controls;
 using log4net;
 using Microsoft.HomeServer.Controls;

@@ -3,7 +3,7 @@ using System.Collections.Generic;
 using System.ComponentModel;
 using System.Linq;
 using System.Windows.Forms;
-using Umbrella.Net.Contracts;
+using Instances.Contracts;
 using System.Threading;
 using Microsoft.HomeServer.Controls;
 using Umbrella.SharePoint;

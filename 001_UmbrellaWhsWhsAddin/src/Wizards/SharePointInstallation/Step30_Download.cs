@@ -8,7 +8,8 @@ using System.Windows.Forms;
 using log4net;
 using Microsoft.HomeServer.Controls;
 using Umbrella.Whs.WhsAddin.Controls;
-using Umbrella.Net.Contracts;
+using Instances.Contracts;
+using Umbrella.SharePoint;
 
 namespace Umbrella.Whs.WhsAddin.Wizards.SharePointInstallation {
 	partial class Step30_Download : WizardPageClientBannerTop {

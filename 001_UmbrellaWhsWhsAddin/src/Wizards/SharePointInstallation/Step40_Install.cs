@@ -4,7 +4,7 @@ using System.ComponentModel;
 using System.Linq;
 using log4net;
 using Microsoft.HomeServer.Controls;
-using Umbrella.Net.Contracts;
+using Instances.Contracts;
 using Umbrella.SharePoint;
 using Umbrella.Whs.WhsAddin.Controls;
 
