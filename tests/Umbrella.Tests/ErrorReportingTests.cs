@@ -15,12 +15,6 @@ namespace Umbrella.Tests
    {
       public ErrorReportingTests() { Standins.Init(); }
 
-      public static void ConfigureLogging(string name)
-      {
-         try { LogFactory.Configure(name); }
-         catch (NullReferenceException) { } // the test host has no entry assembly to report the version of
-      }
-
       static void WaitFor(Func<bool> condition, string what)
       {
          for (int i = 0; i < 150 && !condition(); i++) Thread.Sleep(100);
@@ -33,7 +27,7 @@ namespace Umbrella.Tests
       [Fact]
       public void ErrorsArePersistedOncePerHashAndSubmitted()
       {
-         ConfigureLogging("Addin");
+         LogFactory.Configure("Addin");
          var errors = ErrorReportingSingleton.Instance;
          var dir = new DirectoryInfo(ErrorReportingSingleton.ErrorReportingBaseDirPath);
          Exception thrown = null;

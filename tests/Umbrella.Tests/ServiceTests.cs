@@ -20,11 +20,6 @@ namespace Umbrella.Tests
 
       static string Notification => Path.Combine(Environment.GetEnvironmentVariable("WHS_ROOT") ?? "", "notifications", "F13FD7C7-CB8F-4959_AA4D-89204D65E3AD_UpdateAvailable.txt");
 
-      public static void DefineService()
-      {
-         File.Copy(Path.Combine(Standins.RepoDir, "stubs", "services", "Umbrella.service"), Path.Combine(Environment.GetEnvironmentVariable("SERVICES_DIR"), "Umbrella.service"), true);
-      }
-
       static T Call<T>(SingletonServiceFactory f, Func<ISingletonService, T> call)
       {
          var channel = f.Channel;
@@ -43,7 +38,7 @@ namespace Umbrella.Tests
       [Fact]
       public void ServiceChecksUpdatesKeepsSettingsAndSubmitsErrors()
       {
-         DefineService();
+         Standins.DefineService();
          Standins.WriteReleases(Release(2));
          DateTime started = DateTime.Now;
          using (var f = new SingletonServiceFactory())
@@ -55,6 +50,9 @@ namespace Umbrella.Tests
                Call(f, s => { s.Idle(); return 0; });
                // the timer's first check runs by itself
                WaitFor(() => Call(f, s => s.GetLastUpdateCheck()) > started, "timer check");
+               // errors left from earlier runs go first
+               Call(f, s => { s.SetAllSettings(new SettingsAll { ErrorReportsSubmissionEnabled = true }); return 0; });
+               WaitFor(() => Call(f, s => s.GetErrorReportingStatus()).Unsubmitted == 0, "earlier errors submitted");
                Call(f, s => { s.SetAllSettings(new SettingsAll { ErrorReportsSubmissionEnabled = false }); return 0; });
 
                Standins.WriteReleases(Release(2), Release(9));
@@ -73,7 +71,7 @@ namespace Umbrella.Tests
                File.WriteAllText(Standins.ReleasesFile, "not a releases file");
                Assert.ThrowsAny<Exception>(() => Call(f, s => s.CheckNewerVersionNow()));
                Assert.Equal(lastCheck, Call(f, s => s.GetLastUpdateCheck()));
-               WaitFor(() => Call(f, s => s.GetErrorReportingStatus()).Unsubmitted > 0, "error persisted");
+               WaitFor(() => Call(f, s => s.GetErrorReportingStatus()).Unsubmitted >= 3, "errors of the check, the manual check and the call persisted");
                Standins.WriteReleases(Release(3));
                int submittedBefore = Call(f, s => s.GetErrorReportingStatus()).Submitted;
 

@@ -29,6 +29,9 @@ namespace Umbrella.Tests
             Directory.CreateDirectory(Path.Combine(Root, "whs"));
             Directory.CreateDirectory(Path.Combine(Root, "services"));
             Directory.SetCurrentDirectory(AppDomain.CurrentDomain.BaseDirectory);
+            // Runs the console stand-in's Main (without arguments it returns at once): the console
+            // becomes this process's entry assembly, as when it loads the add-in.
+            AppDomain.CurrentDomain.ExecuteAssembly(typeof(HomeServerConsole.SettingsWindow).Assembly.Location);
             Environment.SetEnvironmentVariable("UMBRELLA_SERVICE_DIR", AppDomain.CurrentDomain.BaseDirectory.Replace(Path.Combine("tests", "Umbrella.Tests"), "005_UmbrellaWhsService"));
             WriteReleases();
             // The test host has no entry assembly, so mono reads no .config for ApplicationSettingsBase:
@@ -48,6 +51,11 @@ namespace Umbrella.Tests
       {
          var settings = (System.Configuration.ApplicationSettingsBase)typeInAssembly.Assembly.GetType(settingsClass).GetProperty("Default").GetValue(null);
          settings[name] = value;
+      }
+
+      public static void DefineService()
+      {
+         File.Copy(Path.Combine(RepoDir, "stubs", "services", "Umbrella.service"), Path.Combine(Environment.GetEnvironmentVariable("SERVICES_DIR"), "Umbrella.service"), true);
       }
 
       public static void WriteReleases(params ReleaseInfo[] releases)

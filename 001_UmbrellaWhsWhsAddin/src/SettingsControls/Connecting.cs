@@ -12,7 +12,7 @@ namespace Umbrella.Whs.WhsAddin.SettingsControls
     /// </summary>
     public class Connecting : SettingsControlBase
     {
-        private readonly Label statusLabel = new Label { Location = new Point(46, 30), Size = new Size(295, 30) };
+        private readonly Label statusLabel = new Label { Name = "statusLabel", Location = new Point(46, 30), Size = new Size(295, 30) };
         private readonly BackgroundWorker decideBgWorker = new BackgroundWorker();
 
         public Connecting(UmbrellaSettingsTab tab) : base(tab)

@@ -26,6 +26,7 @@ namespace Umbrella.Whs.WhsAddin.SettingsControls
                 InitializeComponent();
                 statusLabel.Text = Properties.Resources.txtLoading;
                 _tab.OnSettingsCommitted += new UmbrellaSettingsTab.OnSettingsCommittedDelegate(OnSettingsCommitted);
+                Disposed += (s, e) => _tab.OnSettingsCommitted -= OnSettingsCommitted;
 
                 if (_log.IsDebugEnabled) _log.Debug("Initialization done");
             } catch (Exception ex) {

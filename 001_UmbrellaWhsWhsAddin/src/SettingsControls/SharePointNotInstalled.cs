@@ -10,7 +10,7 @@ namespace Umbrella.Whs.WhsAddin.SettingsControls
     /// </summary>
     public class SharePointNotInstalled : SettingsControlBase
     {
-        private readonly LinkLabel installSharePointLink = new LinkLabel { Location = new Point(46, 58), AutoSize = true, Text = "Install SharePoint now..." };
+        private readonly LinkLabel installSharePointLink = new LinkLabel { Name = "installSharePointLink", Location = new Point(46, 58), AutoSize = true, Text = "Install SharePoint now..." };
 
         public SharePointNotInstalled(UmbrellaSettingsTab tab) : base(tab)
         {

@@ -14,9 +14,9 @@ namespace Umbrella.Whs.WhsAddin.SettingsControls
     public class UpdateStatus : SettingsControlBase
     {
         private readonly PictureBox statusImage = new PictureBox { Location = new Point(16, 26), Size = new Size(24, 24), SizeMode = PictureBoxSizeMode.StretchImage };
-        private readonly Label statusLabel = new Label { Location = new Point(46, 26), Size = new Size(295, 54) };
-        private readonly LinkLabel searchNowLink = new LinkLabel { Location = new Point(46, 84), AutoSize = true, Text = "Search for updates now" };
-        private readonly LinkLabel openReleaseLink = new LinkLabel { Location = new Point(190, 84), AutoSize = true, Text = "Download", Visible = false };
+        private readonly Label statusLabel = new Label { Name = "updateStatusLabel", Location = new Point(46, 26), Size = new Size(295, 54) };
+        private readonly LinkLabel searchNowLink = new LinkLabel { Name = "searchNowLink", Location = new Point(46, 84), AutoSize = true, Text = "Search for updates now" };
+        private readonly LinkLabel openReleaseLink = new LinkLabel { Name = "openReleaseLink", Location = new Point(190, 84), AutoSize = true, Text = "Download", Visible = false };
         private readonly BackgroundWorker searchBgWorker = new BackgroundWorker();
 
         public UpdateStatus(UmbrellaSettingsTab tab) : base(tab)
