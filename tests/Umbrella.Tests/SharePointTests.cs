@@ -42,9 +42,18 @@ namespace Umbrella.Tests
          Assert.Equal(Environment.MachineName + @"\SharePointUser", loaded.UserName);
       }
 
+      /// <summary>
+      /// Runs in an application domain of its own, whose in-memory farm has no Umbrella web site yet.
+      /// </summary>
       [Fact]
       public void UmbrellaWebsiteIsCreatedDeployedAndMapped()
       {
+         Standins.RunInNewDomain(CreateWebsiteInAFreshFarm);
+      }
+
+      static void CreateWebsiteInAFreshFarm()
+      {
+         Standins.Init();
          EnsureServiceAccount();
          File.WriteAllText(Constants.UmbrellaSharePointSolution, "solution");
          File.WriteAllText(DomainFile, "http://home.example/");
@@ -157,6 +166,7 @@ namespace Umbrella.Tests
       [Fact]
       public void PackageListGivesFilesLanguagesAndTheirFolders()
       {
+         Umbrella.SharePoint.Properties.Settings.Default["InstallationPackageListPath"] = "Server/SharePointPackages.xml";
          var packages = new InstallationPackagesManager();
          var files = packages.GetInstallationFileList().ToList();
          var languages = packages.GetLanguageList().ToList();

@@ -6,36 +6,37 @@ using Instances.Standin;
 namespace Umbrella.Tests
 {
    /// <summary>
-   /// Points the stand-ins at a fresh folder of this test run and starts the Instances stand-in at
-   /// the endpoint that App.config names.
+   /// Points the stand-ins at a fresh folder of this test run (shared by the application domains
+   /// of the run) and starts the Instances stand-in.
    /// </summary>
    public static class Standins
    {
       public static readonly string RepoDir = Path.GetFullPath(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "../../../../.."));
-      public static readonly string Root = Path.Combine(Path.GetTempPath(), "umbrella-tests-" + Guid.NewGuid().ToString("N"));
+      public static readonly string Root = Environment.GetEnvironmentVariable("UMBRELLA_TEST_ROOT") ?? Path.Combine(Path.GetTempPath(), "umbrella-tests-" + Guid.NewGuid().ToString("N"));
       public static readonly string Store = Path.Combine(Root, "instances-store");
       public static readonly string ReleasesFile = Path.Combine(Root, "releases.xml");
-      static InstancesStandin _instances;
+      static bool _initialized;
 
       public static void Init()
       {
-         lock (Store)
+         lock (typeof(Standins))
          {
-            if (_instances != null) return;
+            if (_initialized) return;
+            _initialized = true;
+            bool firstDomain = Environment.GetEnvironmentVariable("UMBRELLA_TEST_ROOT") == null;
+            Environment.SetEnvironmentVariable("UMBRELLA_TEST_ROOT", Root);
             Environment.SetEnvironmentVariable("WHS_ROOT", Path.Combine(Root, "whs"));
             Environment.SetEnvironmentVariable("SERVICES_DIR", Path.Combine(Root, "services"));
             Environment.SetEnvironmentVariable("LOCAL_ACCOUNTS", Path.Combine(Root, "local-accounts.xml"));
-            Environment.SetEnvironmentVariable("PATH", Path.Combine(RepoDir, "stubs", "commands") + Path.PathSeparator + Environment.GetEnvironmentVariable("PATH"));
+            if (firstDomain) Environment.SetEnvironmentVariable("PATH", Path.Combine(RepoDir, "stubs", "commands") + Path.PathSeparator + Environment.GetEnvironmentVariable("PATH"));
             Directory.CreateDirectory(Path.Combine(Root, "whs"));
             Directory.CreateDirectory(Path.Combine(Root, "services"));
             Directory.SetCurrentDirectory(AppDomain.CurrentDomain.BaseDirectory);
             // Runs the console stand-in's Main (without arguments it returns at once): the console
-            // becomes this process's entry assembly, as when it loads the add-in.
+            // becomes this domain's entry assembly, as when it loads the add-in.
             AppDomain.CurrentDomain.ExecuteAssembly(typeof(HomeServerConsole.SettingsWindow).Assembly.Location);
             Environment.SetEnvironmentVariable("UMBRELLA_SERVICE_DIR", AppDomain.CurrentDomain.BaseDirectory.Replace(Path.Combine("tests", "Umbrella.Tests"), "005_UmbrellaWhsService"));
-            WriteReleases();
-            // The test host has no entry assembly, so mono reads no .config for ApplicationSettingsBase:
-            // the settings that a run's .config would carry are set here.
+            // What a run's .config would carry, pointed at this run's stand-ins.
             SetSetting(typeof(InstancesServiceClientFactory), "Instances.Contracts.Properties.Settings", "InstancesServiceEndpoint", "http://127.0.0.1:38090/Instances/Services/Instances.svc");
             var whs = Umbrella.Whs.Properties.Settings.Default;
             whs["SingeltonServiceStartStopTimeout"] = TimeSpan.FromSeconds(30);
@@ -43,7 +44,9 @@ namespace Umbrella.Tests
             Umbrella.SharePoint.Properties.Settings.Default["PsConfigPath"] = Path.Combine(RepoDir, "stubs", "commands", "psconfig");
             Umbrella.SharePoint.Properties.Settings.Default["StsAdmPath"] = Path.Combine(RepoDir, "stubs", "commands", "stsadm");
             whs["ErrorReportingFilterIntervalSeconds"] = whs["ErrorReportingPersistIntervalSeconds"] = whs["ErrorReportingSubmitIntervalSeconds"] = 1;
-            _instances = new InstancesStandin("http://127.0.0.1:38090/Instances/", ReleasesFile, Store);
+            if (!firstDomain) return;
+            WriteReleases();
+            new InstancesStandin("http://127.0.0.1:38090/Instances/", ReleasesFile, Store);
          }
       }
 
@@ -51,6 +54,30 @@ namespace Umbrella.Tests
       {
          var settings = (System.Configuration.ApplicationSettingsBase)typeInAssembly.Assembly.GetType(settingsClass).GetProperty("Default").GetValue(null);
          settings[name] = value;
+      }
+
+      /// <summary>Runs the body in a new application domain with the console as its entry assembly.</summary>
+      public static void RunInNewDomain(CrossAppDomainDelegate body)
+      {
+         AppDomain domain = AppDomain.CreateDomain("console", null, AppDomain.CurrentDomain.SetupInformation);
+         try
+         {
+            domain.ExecuteAssembly(typeof(HomeServerConsole.SettingsWindow).Assembly.Location);
+            domain.DoCallBack(new Reported { Body = body }.Run);
+         }
+         finally { AppDomain.Unload(domain); }
+      }
+
+      /// <summary>Assertion failures cross the domain's border as plain exceptions.</summary>
+      [Serializable]
+      sealed class Reported
+      {
+         public CrossAppDomainDelegate Body;
+         public void Run()
+         {
+            try { Body(); }
+            catch (Exception ex) { throw new Exception(ex.ToString()); }
+         }
       }
 
       public static void DefineService()

@@ -1,0 +1,192 @@
+using System;
+using System.Collections;
+using System.Collections.Generic;
+using System.ComponentModel;
+using System.Globalization;
+using System.IO;
+using System.Linq;
+using System.Reflection;
+using System.Threading;
+using System.Windows.Forms;
+using Microsoft.HomeServer.Controls;
+using Microsoft.Win32;
+using Umbrella.SharePoint;
+using Umbrella.Whs;
+using Umbrella.Whs.Properties;
+using Umbrella.Whs.SingletonService;
+using Umbrella.Whs.WhsAddin.Controls;
+using Umbrella.Whs.WhsAddin.Wizards.SharePointInstallation;
+using Xunit;
+
+namespace Umbrella.Tests
+{
+   public class WizardTests
+   {
+      public WizardTests() { Standins.Init(); }
+
+      const BindingFlags Any = BindingFlags.Instance | BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic;
+      static readonly Assembly Addin = typeof(SharePointInstallationWizard).Assembly;
+
+      static object Field(object o, string name) { return o.GetType().GetField(name, Any).GetValue(o); }
+
+      static SharePointInstallationFile File(int lcid) { return new SharePointInstallationFile { LanguageLCID = lcid, ZipDownloadUrl = "http://127.0.0.1/wss30-" + lcid + ".zip" }; }
+
+      static SharePointInstallationWizard NewWizard()
+      {
+         return new SharePointInstallationWizard
+         {
+            InstallationFiles = new List<SharePointInstallationFile> { File(1033), File(1031) },
+            Languages = new List<SharePointLanguage> { new SharePointLanguage { LCID = 1033, ISO = "en", Title = "English" }, new SharePointLanguage { LCID = 1031, ISO = "de", Title = "Deutsch (German)" } },
+         };
+      }
+
+      /// <summary>A page client of the wizard, as its WizardPageHost shows it.</summary>
+      static Control NewClient(SharePointInstallationWizard wizard, string type)
+      {
+         var client = (WizardPageClientBase)Activator.CreateInstance(Addin.GetType("Umbrella.Whs.WhsAddin.Wizards.SharePointInstallation." + type), true);
+         client.GetType().GetProperty("ParentWizard").SetValue(client, wizard);
+         return client;
+      }
+
+      [Fact]
+      public void ArgumentsAreEscapedForTheCommandLine()
+      {
+         MethodInfo escape = Addin.GetType("Umbrella.Whs.WhsAddin.Wizards.SharePointInstallation.InstallStepConfigDbAndCentralAdmin").GetMethod("EscapeArgument", Any);
+         Func<string, string> e = v => (string)escape.Invoke(null, new object[] { v });
+         Assert.Null(e(null));
+         Assert.Equal(@"pa\""ss", e(@"pa""ss"));
+         Assert.Equal(@"a\\\""b", e(@"a\""b"));
+         Assert.Equal(@"C:\dir\\", e(@"C:\dir\"));
+         Assert.Equal(@"VM\SharePointUser", e(@"VM\SharePointUser"));
+      }
+
+      [Fact]
+      public void StepsRunInOrderWithTheirWeights()
+      {
+         using (var wizard = NewWizard())
+         {
+            wizard.SelectedInstallationFiles = new List<SharePointInstallationFile> { File(1031), File(1033) };
+            new InstallationPackagesManager().GetCoreExtractionDirectory().Create();
+            Control step40 = NewClient(wizard, "Step40_Install");
+            step40.GetType().GetMethod("CreateInstallationSteps", Any).Invoke(step40, null);
+            var steps = ((IEnumerable)Field(step40, "_installSteps")).Cast<object>().ToList();
+            var names = steps.Select(s => s.GetType().Name).ToList();
+            var weights = steps.Select(s => (int)s.GetType().GetProperty("Weight").GetValue(s)).ToList();
+            var expected = new List<string> { "InstallStepSharePointSetup", "InstallStepSharePointSetup", "InstallStepCreateServiceAccount", "InstallStepConfigDbAndCentralAdmin",
+               "InstallStepProvisionCentralAdmin", "InstallStepInstallServices", "InstallStepSecureResources", "InstallStepConfigureSearch", "InstallStepInstallFeatures",
+               "InstallStepCreateUmbrellaWebsite", "InstallStepCleanupTemp", "InstallStepFinalize" };
+            var expectedWeights = new List<int> { 310, 80, 5, 180, 40, 40, 2, 20, 100, 200, 5, 1 };
+            if (!new InstallationManager().IsSSEEInstalled)
+            {
+               expected.Insert(0, "InstallStepSqlServerEmbeddedEdition");
+               expectedWeights.Insert(0, 100);
+            }
+            Assert.Equal(expected, names);
+            Assert.Equal(expectedWeights, weights);
+            Assert.Equal("Installing SharePoint (English)", steps[names.IndexOf("InstallStepSharePointSetup")].GetType().GetProperty("Title").GetValue(steps[names.IndexOf("InstallStepSharePointSetup")]));
+         }
+      }
+
+      [Fact]
+      public void ProgressMovesByTheWeightOfTheStepsDone()
+      {
+         using (var wizard = NewWizard())
+         {
+            Control step40 = NewClient(wizard, "Step40_Install");
+            Type stepType = Addin.GetType("Umbrella.Whs.WhsAddin.Wizards.SharePointInstallation.IInstallStep");
+            var steps = (IList)Activator.CreateInstance(typeof(List<>).MakeGenericType(stepType));
+            foreach (string name in new[] { "InstallStepSecureResources", "InstallStepProvisionCentralAdmin", "InstallStepInstallFeatures" })
+               steps.Add(Activator.CreateInstance(Addin.GetType("Umbrella.Whs.WhsAddin.Wizards.SharePointInstallation." + name), true));
+            step40.GetType().GetField("_installSteps", Any).SetValue(step40, steps);
+            var worker = (BackgroundWorker)Field(step40, "installerBgWorker");
+            var reports = new List<Tuple<int, string>>();
+            worker.ProgressChanged += (s, e) => reports.Add(Tuple.Create(e.ProgressPercentage, (string)e.UserState));
+            step40.GetType().GetMethod("installerBgWorker_DoWork", Any).Invoke(step40, new object[] { worker, new DoWorkEventArgs(null) });
+            // weights 2, 40 and 100: 0 %, 2*100/142 and 42*100/142 before each step, then 100 %
+            Assert.Equal(new[] { 0, 1, 29, 100 }, reports.Select(r => r.Item1));
+            Assert.Equal(new[] { "Securing resources...", "Provisioning central administration...", "Installing features...", "Installation complete." }, reports.Select(r => r.Item2));
+         }
+      }
+
+      [Fact]
+      public void EnglishIsAlwaysChosenAndTheUserInterfaceLanguageToo()
+      {
+         CultureInfo culture = Thread.CurrentThread.CurrentUICulture;
+         try
+         {
+            foreach (var ui in new[] { "en-US", "de-DE" })
+            {
+               Thread.CurrentThread.CurrentUICulture = new CultureInfo(ui);
+               using (var wizard = NewWizard())
+               {
+                  Control step20 = NewClient(wizard, "Step20_SelectLanguagePacks");
+                  ((WizardPageClientBase)step20).StartRealWork();
+                  var rows = ((DataGridView)step20.Controls.Find("langs", true)[0]).Rows.Cast<DataGridViewRow>().ToList();
+                  Assert.Equal(new[] { "Deutsch (German)", "English" }, rows.Select(r => (string)r.Cells[2].Value));
+                  Assert.True(rows[1].ReadOnly && (bool)rows[1].Cells[0].Value);
+                  Assert.False(rows[0].ReadOnly);
+                  Assert.Equal(ui == "de-DE", (bool)rows[0].Cells[0].Value);
+               }
+            }
+         }
+         finally { Thread.CurrentThread.CurrentUICulture = culture; }
+      }
+
+      [Fact]
+      public void WizardInstallsSharePointFromTheConsole()
+      {
+         Standins.Init();
+         foreach (string code in new[] { Constants.SharePointWss30ProductCode, Constants.SqlServerEmbeddedEditionProductCode })
+            Registry.LocalMachine.DeleteSubKeyTree(@"SOFTWARE\Microsoft\Windows\CurrentVersion\Uninstall\{" + code + "}", false);
+         using (var key = UmbrellaRegistry.OpenKey()) key.DeleteValue("InstallationReleaseId", false);
+         Standins.DefineService();
+         Standins.WriteReleases(new Instances.Contracts.ReleaseInfo { ProductId = UmbrellaVersion.ProductId, ReleaseId = UmbrellaVersion.VersionId });
+         System.IO.File.Copy(Path.Combine(Standins.RepoDir, "stubs", "services", "mssql$microsoft##ssee.service"), Path.Combine(Environment.GetEnvironmentVariable("SERVICES_DIR"), "mssql$microsoft##ssee.service"), true);
+         System.IO.File.WriteAllText(Constants.UmbrellaSharePointSolution, "solution");
+         var messages = new List<string>();
+         QMessageBox.Answer = (text, caption, buttons) => { messages.Add(caption + ": " + text); return DialogResult.OK; };
+         var pages = new List<string>();
+         EventHandler onIdle = (s, e) =>
+         {
+            var wizard = Application.OpenForms.OfType<SharePointInstallationWizard>().FirstOrDefault();
+            if (wizard == null || wizard.CurrentPage == null || pages.LastOrDefault() == wizard.CurrentPage.TitleText) return;
+            pages.Add(wizard.CurrentPage.TitleText);
+            if (wizard.CurrentPage.TitleText == "Select Language Packs")
+            {
+               var langs = (DataGridView)wizard.Controls.Find("langs", true)[0];
+               langs.Rows.Cast<DataGridViewRow>().First(r => (string)r.Cells[2].Value == "Deutsch (German)").Cells[0].Value = true;
+               wizard.ClickButton("Ok");
+            }
+         };
+         using (var site = new DownloadSite.DownloadSite("http://127.0.0.1:38095/", Path.Combine(Standins.Root, "downloads")))
+         {
+            Umbrella.SharePoint.Properties.Settings.Default["InstallationPackageListPath"] = site.PackageList;
+            Application.Idle += onIdle;
+            try
+            {
+               using (var host = new TabHost())
+               {
+                  TabHost.Pump(() => host.PanelIn("flowSharePoint") == "SharePointNotInstalled", "not installed", 90);
+                  TabHost.Click(host.Find<LinkLabel>("installSharePointLink"));
+                  Assert.True(pages.Count == 4, string.Join(" | ", pages.Concat(messages)));
+                  Assert.Equal(new[] { "Preparing installation...", "Select Language Packs", "Downloading installation files...", "Installing SharePoint..." }, pages);
+                  Assert.Contains(messages, m => m.StartsWith("Installation complete"));
+                  TabHost.Pump(() => host.PanelIn("flowSharePoint") == "SharePointReady", "SharePoint ready");
+               }
+            }
+            finally
+            {
+               Application.Idle -= onIdle;
+               QMessageBox.Answer = null;
+               using (var f = new SingletonServiceFactory()) f.StopWindowsService();
+            }
+         }
+         var installation = new InstallationManager();
+         Assert.True(installation.IsSSEEInstalled && installation.IsSharePointInstalled);
+         Assert.Equal(UmbrellaVersion.VersionId, installation.InstallationReleaseId);
+         Assert.False(installation.InstallationTempDir.Exists);
+         Assert.NotNull(new WebsiteManager().GetUmbrellaWebApplication());
+         Assert.True(SharePointServiceAccount.Exists());
+      }
+   }
+}
