@@ -81,7 +81,8 @@ namespace Umbrella.Tests
                Assert.True(status.Submitted > submittedBefore, "submitted count");
                Assert.False(status.IsSubmitting);
                Assert.Equal(1f, status.Progress);
-               Assert.Contains(InstancesStandin.ReadStoredErrors(Standins.Store), e => e.Message == "Failed to check for update manually");
+               // the service reports under the instance id that this process finds in the registry
+               Assert.Contains(InstancesStandin.ReadStoredErrors(Standins.Store), e => e.Message == "Failed to check for update manually" && e.InstanceId == UmbrellaRegistry.GetInstanceId());
 
                // the choice and the last check are kept across a restart
                f.StopWindowsService();

@@ -132,10 +132,19 @@ namespace Umbrella.Tests
          finally { Thread.CurrentThread.CurrentUICulture = culture; }
       }
 
-      [Fact]
-      public void WizardInstallsSharePointFromTheConsole()
+      sealed class WizardRun
       {
-         Standins.Init();
+         public readonly List<string> Pages = new List<string>(), Messages = new List<string>();
+         public string Panel;
+      }
+
+      /// <summary>
+      /// Runs the wizard from the settings tab in the console with the download site's packages, the
+      /// user choosing German too and answering every message with OK; gives the pages shown, the
+      /// messages and the tab's panel afterwards.
+      /// </summary>
+      static WizardRun RunWizard(Action<string> changePackageList)
+      {
          foreach (string code in new[] { Constants.SharePointWss30ProductCode, Constants.SqlServerEmbeddedEditionProductCode })
             Registry.LocalMachine.DeleteSubKeyTree(@"SOFTWARE\Microsoft\Windows\CurrentVersion\Uninstall\{" + code + "}", false);
          using (var key = UmbrellaRegistry.OpenKey()) key.DeleteValue("InstallationReleaseId", false);
@@ -143,14 +152,13 @@ namespace Umbrella.Tests
          Standins.WriteReleases(new Instances.Contracts.ReleaseInfo { ProductId = UmbrellaVersion.ProductId, ReleaseId = UmbrellaVersion.VersionId });
          System.IO.File.Copy(Path.Combine(Standins.RepoDir, "stubs", "services", "mssql$microsoft##ssee.service"), Path.Combine(Environment.GetEnvironmentVariable("SERVICES_DIR"), "mssql$microsoft##ssee.service"), true);
          System.IO.File.WriteAllText(Constants.UmbrellaSharePointSolution, "solution");
-         var messages = new List<string>();
-         QMessageBox.Answer = (text, caption, buttons) => { messages.Add(caption + ": " + text); return DialogResult.OK; };
-         var pages = new List<string>();
+         var run = new WizardRun();
+         QMessageBox.Answer = (text, caption, buttons) => { run.Messages.Add(caption + ": " + text); return DialogResult.OK; };
          EventHandler onIdle = (s, e) =>
          {
             var wizard = Application.OpenForms.OfType<SharePointInstallationWizard>().FirstOrDefault();
-            if (wizard == null || wizard.CurrentPage == null || pages.LastOrDefault() == wizard.CurrentPage.TitleText) return;
-            pages.Add(wizard.CurrentPage.TitleText);
+            if (wizard == null || wizard.CurrentPage == null || run.Pages.LastOrDefault() == wizard.CurrentPage.TitleText) return;
+            run.Pages.Add(wizard.CurrentPage.TitleText);
             if (wizard.CurrentPage.TitleText == "Select Language Packs")
             {
                var langs = (DataGridView)wizard.Controls.Find("langs", true)[0];
@@ -160,6 +168,7 @@ namespace Umbrella.Tests
          };
          using (var site = new DownloadSite.DownloadSite("http://127.0.0.1:38095/", Path.Combine(Standins.Root, "downloads")))
          {
+            changePackageList(site.PackageList);
             Umbrella.SharePoint.Properties.Settings.Default["InstallationPackageListPath"] = site.PackageList;
             Application.Idle += onIdle;
             try
@@ -168,10 +177,8 @@ namespace Umbrella.Tests
                {
                   TabHost.Pump(() => host.PanelIn("flowSharePoint") == "SharePointNotInstalled", "not installed", 90);
                   TabHost.Click(host.Find<LinkLabel>("installSharePointLink"));
-                  Assert.True(pages.Count == 4, string.Join(" | ", pages.Concat(messages)));
-                  Assert.Equal(new[] { "Preparing installation...", "Select Language Packs", "Downloading installation files...", "Installing SharePoint..." }, pages);
-                  Assert.Contains(messages, m => m.StartsWith("Installation complete"));
-                  TabHost.Pump(() => host.PanelIn("flowSharePoint") == "SharePointReady", "SharePoint ready");
+                  TabHost.Pump(() => host.PanelIn("flowSharePoint") != "Connecting", "connected again");
+                  run.Panel = host.PanelIn("flowSharePoint");
                }
             }
             finally
@@ -181,12 +188,47 @@ namespace Umbrella.Tests
                using (var f = new SingletonServiceFactory()) f.StopWindowsService();
             }
          }
+         return run;
+      }
+
+      [Fact]
+      public void WizardInstallsSharePointFromTheConsole()
+      {
+         WizardRun run = RunWizard(list => { });
+         Assert.Equal(new[] { "Preparing installation...", "Select Language Packs", "Downloading installation files...", "Installing SharePoint..." }, run.Pages);
+         Assert.Contains(run.Messages, m => m.StartsWith("Installation complete"));
+         Assert.Equal("SharePointReady", run.Panel);
          var installation = new InstallationManager();
          Assert.True(installation.IsSSEEInstalled && installation.IsSharePointInstalled);
          Assert.Equal(UmbrellaVersion.VersionId, installation.InstallationReleaseId);
          Assert.False(installation.InstallationTempDir.Exists);
          Assert.NotNull(new WebsiteManager().GetUmbrellaWebApplication());
          Assert.True(SharePointServiceAccount.Exists());
+      }
+
+      [Fact]
+      public void WizardAbortsOnABadZipPasswordAndOnAFailingStep()
+      {
+         WizardRun run = RunWizard(list =>
+         {
+            var packages = System.Xml.Linq.XElement.Load(list);
+            packages.Elements("file").First(f => (int)f.Attribute("lcid") == 1033).SetAttributeValue("password", "wrong");
+            packages.Save(list);
+         });
+         Assert.Equal(new[] { "Preparing installation...", "Select Language Packs", "Downloading installation files..." }, run.Pages);
+         Assert.Contains(run.Messages, m => m.StartsWith("Installation failed"));
+         Assert.Contains(run.Messages, m => m.StartsWith("Installation aborted"));
+         Assert.Equal("SharePointNotInstalled", run.Panel);
+
+         var settings = Umbrella.SharePoint.Properties.Settings.Default;
+         object psconfig = settings["PsConfigPath"];
+         settings["PsConfigPath"] = Path.Combine(Standins.Root, "missing", "psconfig");
+         try { run = RunWizard(list => { }); }
+         finally { settings["PsConfigPath"] = psconfig; }
+         Assert.Equal("Installing SharePoint...", run.Pages.Last());
+         Assert.Contains(run.Messages, m => m.StartsWith("Installation failed"));
+         Assert.Contains(run.Messages, m => m.StartsWith("Installation aborted"));
+         Assert.Equal("SharePointNotUmbrella", run.Panel);
       }
    }
 }
