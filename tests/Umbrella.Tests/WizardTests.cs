@@ -207,7 +207,7 @@ namespace Umbrella.Tests
       }
 
       [Fact]
-      public void WizardAbortsOnABadZipPasswordAndOnAFailingStep()
+      public void WizardAbortsOnABadZipPasswordAFailedDownloadAndAFailingStep()
       {
          WizardRun run = RunWizard(list =>
          {
@@ -218,6 +218,11 @@ namespace Umbrella.Tests
          Assert.Equal(new[] { "Preparing installation...", "Select Language Packs", "Downloading installation files..." }, run.Pages);
          Assert.Contains(run.Messages, m => m.StartsWith("Installation failed"));
          Assert.Contains(run.Messages, m => m.StartsWith("Installation aborted"));
+         Assert.Equal("SharePointNotInstalled", run.Panel);
+
+         run = RunWizard(list => System.IO.File.WriteAllText(list, System.IO.File.ReadAllText(list).Replace("wss30-1031.zip", "missing.zip")));
+         Assert.Equal("Downloading installation files...", run.Pages.Last());
+         Assert.Empty(run.Messages);
          Assert.Equal("SharePointNotInstalled", run.Panel);
 
          var settings = Umbrella.SharePoint.Properties.Settings.Default;
