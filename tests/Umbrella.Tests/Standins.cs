@@ -45,6 +45,9 @@ namespace Umbrella.Tests
             Umbrella.SharePoint.Properties.Settings.Default["StsAdmPath"] = Path.Combine(RepoDir, "stubs", "commands", "stsadm");
             whs["ErrorReportingFilterIntervalSeconds"] = whs["ErrorReportingPersistIntervalSeconds"] = whs["ErrorReportingSubmitIntervalSeconds"] = 1;
             if (!firstDomain) return;
+            // Windows Forms under mono serves best the thread that starts it: as in the console, that
+            // is the one UI thread, not the thread of a wait dialog.
+            TabHost.OnUiThread(() => { using (var form = new System.Windows.Forms.Form()) { form.Show(); System.Windows.Forms.Application.DoEvents(); } });
             WriteReleases();
             new InstancesStandin("http://127.0.0.1:38090/Instances/", ReleasesFile, Store);
          }

@@ -63,73 +63,82 @@ namespace Umbrella.Tests
       [Fact]
       public void StepsRunInOrderWithTheirWeights()
       {
-         using (var wizard = NewWizard())
+         TabHost.OnUiThread(() =>
          {
-            wizard.SelectedInstallationFiles = new List<SharePointInstallationFile> { File(1031), File(1033) };
-            new InstallationPackagesManager().GetCoreExtractionDirectory().Create();
-            Control step40 = NewClient(wizard, "Step40_Install");
-            step40.GetType().GetMethod("CreateInstallationSteps", Any).Invoke(step40, null);
-            var steps = ((IEnumerable)Field(step40, "_installSteps")).Cast<object>().ToList();
-            var names = steps.Select(s => s.GetType().Name).ToList();
-            var weights = steps.Select(s => (int)s.GetType().GetProperty("Weight").GetValue(s)).ToList();
-            var expected = new List<string> { "InstallStepSharePointSetup", "InstallStepSharePointSetup", "InstallStepCreateServiceAccount", "InstallStepConfigDbAndCentralAdmin",
-               "InstallStepProvisionCentralAdmin", "InstallStepInstallServices", "InstallStepSecureResources", "InstallStepConfigureSearch", "InstallStepInstallFeatures",
-               "InstallStepCreateUmbrellaWebsite", "InstallStepCleanupTemp", "InstallStepFinalize" };
-            var expectedWeights = new List<int> { 310, 80, 5, 180, 40, 40, 2, 20, 100, 200, 5, 1 };
-            if (!new InstallationManager().IsSSEEInstalled)
+            using (var wizard = NewWizard())
             {
-               expected.Insert(0, "InstallStepSqlServerEmbeddedEdition");
-               expectedWeights.Insert(0, 100);
+               wizard.SelectedInstallationFiles = new List<SharePointInstallationFile> { File(1031), File(1033) };
+               new InstallationPackagesManager().GetCoreExtractionDirectory().Create();
+               Control step40 = NewClient(wizard, "Step40_Install");
+               step40.GetType().GetMethod("CreateInstallationSteps", Any).Invoke(step40, null);
+               var steps = ((IEnumerable)Field(step40, "_installSteps")).Cast<object>().ToList();
+               var names = steps.Select(s => s.GetType().Name).ToList();
+               var weights = steps.Select(s => (int)s.GetType().GetProperty("Weight").GetValue(s)).ToList();
+               var expected = new List<string> { "InstallStepSharePointSetup", "InstallStepSharePointSetup", "InstallStepCreateServiceAccount", "InstallStepConfigDbAndCentralAdmin",
+                  "InstallStepProvisionCentralAdmin", "InstallStepInstallServices", "InstallStepSecureResources", "InstallStepConfigureSearch", "InstallStepInstallFeatures",
+                  "InstallStepCreateUmbrellaWebsite", "InstallStepCleanupTemp", "InstallStepFinalize" };
+               var expectedWeights = new List<int> { 310, 80, 5, 180, 40, 40, 2, 20, 100, 200, 5, 1 };
+               if (!new InstallationManager().IsSSEEInstalled)
+               {
+                  expected.Insert(0, "InstallStepSqlServerEmbeddedEdition");
+                  expectedWeights.Insert(0, 100);
+               }
+               Assert.Equal(expected, names);
+               Assert.Equal(expectedWeights, weights);
+               Assert.Equal("Installing SharePoint (English)", steps[names.IndexOf("InstallStepSharePointSetup")].GetType().GetProperty("Title").GetValue(steps[names.IndexOf("InstallStepSharePointSetup")]));
             }
-            Assert.Equal(expected, names);
-            Assert.Equal(expectedWeights, weights);
-            Assert.Equal("Installing SharePoint (English)", steps[names.IndexOf("InstallStepSharePointSetup")].GetType().GetProperty("Title").GetValue(steps[names.IndexOf("InstallStepSharePointSetup")]));
-         }
+         });
       }
 
       [Fact]
       public void ProgressMovesByTheWeightOfTheStepsDone()
       {
-         using (var wizard = NewWizard())
+         TabHost.OnUiThread(() =>
          {
-            Control step40 = NewClient(wizard, "Step40_Install");
-            Type stepType = Addin.GetType("Umbrella.Whs.WhsAddin.Wizards.SharePointInstallation.IInstallStep");
-            var steps = (IList)Activator.CreateInstance(typeof(List<>).MakeGenericType(stepType));
-            foreach (string name in new[] { "InstallStepSecureResources", "InstallStepProvisionCentralAdmin", "InstallStepInstallFeatures" })
-               steps.Add(Activator.CreateInstance(Addin.GetType("Umbrella.Whs.WhsAddin.Wizards.SharePointInstallation." + name), true));
-            step40.GetType().GetField("_installSteps", Any).SetValue(step40, steps);
-            var worker = (BackgroundWorker)Field(step40, "installerBgWorker");
-            var reports = new List<Tuple<int, string>>();
-            worker.ProgressChanged += (s, e) => reports.Add(Tuple.Create(e.ProgressPercentage, (string)e.UserState));
-            step40.GetType().GetMethod("installerBgWorker_DoWork", Any).Invoke(step40, new object[] { worker, new DoWorkEventArgs(null) });
-            // weights 2, 40 and 100: 0 %, 2*100/142 and 42*100/142 before each step, then 100 %
-            Assert.Equal(new[] { 0, 1, 29, 100 }, reports.Select(r => r.Item1));
-            Assert.Equal(new[] { "Securing resources...", "Provisioning central administration...", "Installing features...", "Installation complete." }, reports.Select(r => r.Item2));
-         }
+            using (var wizard = NewWizard())
+            {
+               Control step40 = NewClient(wizard, "Step40_Install");
+               Type stepType = Addin.GetType("Umbrella.Whs.WhsAddin.Wizards.SharePointInstallation.IInstallStep");
+               var steps = (IList)Activator.CreateInstance(typeof(List<>).MakeGenericType(stepType));
+               foreach (string name in new[] { "InstallStepSecureResources", "InstallStepProvisionCentralAdmin", "InstallStepInstallFeatures" })
+                  steps.Add(Activator.CreateInstance(Addin.GetType("Umbrella.Whs.WhsAddin.Wizards.SharePointInstallation." + name), true));
+               step40.GetType().GetField("_installSteps", Any).SetValue(step40, steps);
+               var worker = (BackgroundWorker)Field(step40, "installerBgWorker");
+               var reports = new List<Tuple<int, string>>();
+               worker.ProgressChanged += (s, e) => reports.Add(Tuple.Create(e.ProgressPercentage, (string)e.UserState));
+               step40.GetType().GetMethod("installerBgWorker_DoWork", Any).Invoke(step40, new object[] { worker, new DoWorkEventArgs(null) });
+               // weights 2, 40 and 100: 0 %, 2*100/142 and 42*100/142 before each step, then 100 %
+               Assert.Equal(new[] { 0, 1, 29, 100 }, reports.Select(r => r.Item1));
+               Assert.Equal(new[] { "Securing resources...", "Provisioning central administration...", "Installing features...", "Installation complete." }, reports.Select(r => r.Item2));
+            }
+         });
       }
 
       [Fact]
       public void EnglishIsAlwaysChosenAndTheUserInterfaceLanguageToo()
       {
-         CultureInfo culture = Thread.CurrentThread.CurrentUICulture;
-         try
+         TabHost.OnUiThread(() =>
          {
-            foreach (var ui in new[] { "en-US", "de-DE" })
+            CultureInfo culture = Thread.CurrentThread.CurrentUICulture;
+            try
             {
-               Thread.CurrentThread.CurrentUICulture = new CultureInfo(ui);
-               using (var wizard = NewWizard())
+               foreach (var ui in new[] { "en-US", "de-DE" })
                {
-                  Control step20 = NewClient(wizard, "Step20_SelectLanguagePacks");
-                  ((WizardPageClientBase)step20).StartRealWork();
-                  var rows = ((DataGridView)step20.Controls.Find("langs", true)[0]).Rows.Cast<DataGridViewRow>().ToList();
-                  Assert.Equal(new[] { "Deutsch (German)", "English" }, rows.Select(r => (string)r.Cells[2].Value));
-                  Assert.True(rows[1].ReadOnly && (bool)rows[1].Cells[0].Value);
-                  Assert.False(rows[0].ReadOnly);
-                  Assert.Equal(ui == "de-DE", (bool)rows[0].Cells[0].Value);
+                  Thread.CurrentThread.CurrentUICulture = new CultureInfo(ui);
+                  using (var wizard = NewWizard())
+                  {
+                     Control step20 = NewClient(wizard, "Step20_SelectLanguagePacks");
+                     ((WizardPageClientBase)step20).StartRealWork();
+                     var rows = ((DataGridView)step20.Controls.Find("langs", true)[0]).Rows.Cast<DataGridViewRow>().ToList();
+                     Assert.Equal(new[] { "Deutsch (German)", "English" }, rows.Select(r => (string)r.Cells[2].Value));
+                     Assert.True(rows[1].ReadOnly && (bool)rows[1].Cells[0].Value);
+                     Assert.False(rows[0].ReadOnly);
+                     Assert.Equal(ui == "de-DE", (bool)rows[0].Cells[0].Value);
+                  }
                }
             }
-         }
-         finally { Thread.CurrentThread.CurrentUICulture = culture; }
+            finally { Thread.CurrentThread.CurrentUICulture = culture; }
+         });
       }
 
       sealed class WizardRun
@@ -176,7 +185,7 @@ namespace Umbrella.Tests
                using (var host = new TabHost())
                {
                   TabHost.Pump(() => host.PanelIn("flowSharePoint") == "SharePointNotInstalled", "not installed", 90);
-                  TabHost.Click(host.Find<LinkLabel>("installSharePointLink"));
+                  TabHost.ClickLink(host.Find<LinkLabel>("installSharePointLink"));
                   TabHost.Pump(() => host.PanelIn("flowSharePoint") != "Connecting", "connected again");
                   run.Panel = host.PanelIn("flowSharePoint");
                }
@@ -194,46 +203,52 @@ namespace Umbrella.Tests
       [Fact]
       public void WizardInstallsSharePointFromTheConsole()
       {
-         WizardRun run = RunWizard(list => { });
-         Assert.Equal(new[] { "Preparing installation...", "Select Language Packs", "Downloading installation files...", "Installing SharePoint..." }, run.Pages);
-         Assert.Contains(run.Messages, m => m.StartsWith("Installation complete"));
-         Assert.Equal("SharePointReady", run.Panel);
-         var installation = new InstallationManager();
-         Assert.True(installation.IsSSEEInstalled && installation.IsSharePointInstalled);
-         Assert.Equal(UmbrellaVersion.VersionId, installation.InstallationReleaseId);
-         Assert.False(installation.InstallationTempDir.Exists);
-         Assert.NotNull(new WebsiteManager().GetUmbrellaWebApplication());
-         Assert.True(SharePointServiceAccount.Exists());
+         TabHost.OnUiThread(() =>
+         {
+            WizardRun run = RunWizard(list => { });
+            Assert.Equal(new[] { "Preparing installation...", "Select Language Packs", "Downloading installation files...", "Installing SharePoint..." }, run.Pages);
+            Assert.Contains(run.Messages, m => m.StartsWith("Installation complete"));
+            Assert.Equal("SharePointReady", run.Panel);
+            var installation = new InstallationManager();
+            Assert.True(installation.IsSSEEInstalled && installation.IsSharePointInstalled);
+            Assert.Equal(UmbrellaVersion.VersionId, installation.InstallationReleaseId);
+            Assert.False(installation.InstallationTempDir.Exists);
+            Assert.NotNull(new WebsiteManager().GetUmbrellaWebApplication());
+            Assert.True(SharePointServiceAccount.Exists());
+         });
       }
 
       [Fact]
       public void WizardAbortsOnABadZipPasswordAFailedDownloadAndAFailingStep()
       {
-         WizardRun run = RunWizard(list =>
+         TabHost.OnUiThread(() =>
          {
-            var packages = System.Xml.Linq.XElement.Load(list);
-            packages.Elements("file").First(f => (int)f.Attribute("lcid") == 1033).SetAttributeValue("password", "wrong");
-            packages.Save(list);
+            WizardRun run = RunWizard(list =>
+            {
+               var packages = System.Xml.Linq.XElement.Load(list);
+               packages.Elements("file").First(f => (int)f.Attribute("lcid") == 1033).SetAttributeValue("password", "wrong");
+               packages.Save(list);
+            });
+            Assert.Equal(new[] { "Preparing installation...", "Select Language Packs", "Downloading installation files..." }, run.Pages);
+            Assert.Contains(run.Messages, m => m.StartsWith("Installation failed"));
+            Assert.Contains(run.Messages, m => m.StartsWith("Installation aborted"));
+            Assert.Equal("SharePointNotInstalled", run.Panel);
+
+            run = RunWizard(list => System.IO.File.WriteAllText(list, System.IO.File.ReadAllText(list).Replace("wss30-1031.zip", "missing.zip")));
+            Assert.Equal("Downloading installation files...", run.Pages.Last());
+            Assert.Empty(run.Messages);
+            Assert.Equal("SharePointNotInstalled", run.Panel);
+
+            var settings = Umbrella.SharePoint.Properties.Settings.Default;
+            object psconfig = settings["PsConfigPath"];
+            settings["PsConfigPath"] = Path.Combine(Standins.Root, "missing", "psconfig");
+            try { run = RunWizard(list => { }); }
+            finally { settings["PsConfigPath"] = psconfig; }
+            Assert.Equal("Installing SharePoint...", run.Pages.Last());
+            Assert.Contains(run.Messages, m => m.StartsWith("Installation failed"));
+            Assert.Contains(run.Messages, m => m.StartsWith("Installation aborted"));
+            Assert.Equal("SharePointNotUmbrella", run.Panel);
          });
-         Assert.Equal(new[] { "Preparing installation...", "Select Language Packs", "Downloading installation files..." }, run.Pages);
-         Assert.Contains(run.Messages, m => m.StartsWith("Installation failed"));
-         Assert.Contains(run.Messages, m => m.StartsWith("Installation aborted"));
-         Assert.Equal("SharePointNotInstalled", run.Panel);
-
-         run = RunWizard(list => System.IO.File.WriteAllText(list, System.IO.File.ReadAllText(list).Replace("wss30-1031.zip", "missing.zip")));
-         Assert.Equal("Downloading installation files...", run.Pages.Last());
-         Assert.Empty(run.Messages);
-         Assert.Equal("SharePointNotInstalled", run.Panel);
-
-         var settings = Umbrella.SharePoint.Properties.Settings.Default;
-         object psconfig = settings["PsConfigPath"];
-         settings["PsConfigPath"] = Path.Combine(Standins.Root, "missing", "psconfig");
-         try { run = RunWizard(list => { }); }
-         finally { settings["PsConfigPath"] = psconfig; }
-         Assert.Equal("Installing SharePoint...", run.Pages.Last());
-         Assert.Contains(run.Messages, m => m.StartsWith("Installation failed"));
-         Assert.Contains(run.Messages, m => m.StartsWith("Installation aborted"));
-         Assert.Equal("SharePointNotUmbrella", run.Panel);
       }
    }
 }
