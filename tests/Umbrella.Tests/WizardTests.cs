@@ -149,10 +149,10 @@ namespace Umbrella.Tests
 
       /// <summary>
       /// Runs the wizard from the settings tab in the console with the download site's packages, the
-      /// user choosing German too and answering every message with OK; gives the pages shown, the
+      /// user choosing German too (or cancelling on the page named) and answering Yes or OK; gives the pages shown, the
       /// messages and the tab's panel afterwards.
       /// </summary>
-      static WizardRun RunWizard(Action<string> changePackageList)
+      static WizardRun RunWizard(Action<string> changePackageList, string cancelOnPage = null)
       {
          foreach (string code in new[] { Constants.SharePointWss30ProductCode, Constants.SqlServerEmbeddedEditionProductCode })
             Registry.LocalMachine.DeleteSubKeyTree(@"SOFTWARE\Microsoft\Windows\CurrentVersion\Uninstall\{" + code + "}", false);
@@ -162,13 +162,15 @@ namespace Umbrella.Tests
          System.IO.File.Copy(Path.Combine(Standins.RepoDir, "stubs", "services", "mssql$microsoft##ssee.service"), Path.Combine(Environment.GetEnvironmentVariable("SERVICES_DIR"), "mssql$microsoft##ssee.service"), true);
          System.IO.File.WriteAllText(Constants.UmbrellaSharePointSolution, "solution");
          var run = new WizardRun();
-         QMessageBox.Answer = (text, caption, buttons) => { run.Messages.Add(caption + ": " + text); return DialogResult.OK; };
+         QMessageBox.Answer = (text, caption, buttons) => { run.Messages.Add(caption + ": " + text); return buttons == MessageBoxButtons.YesNo ? DialogResult.Yes : DialogResult.OK; };
          EventHandler onIdle = (s, e) =>
          {
             var wizard = Application.OpenForms.OfType<SharePointInstallationWizard>().FirstOrDefault();
             if (wizard == null || wizard.CurrentPage == null || run.Pages.LastOrDefault() == wizard.CurrentPage.TitleText) return;
             run.Pages.Add(wizard.CurrentPage.TitleText);
-            if (wizard.CurrentPage.TitleText == "Select Language Packs")
+            if (wizard.CurrentPage.TitleText == cancelOnPage)
+               wizard.ClickButton("Cancel");
+            else if (wizard.CurrentPage.TitleText == "Select Language Packs")
             {
                var langs = (DataGridView)wizard.Controls.Find("langs", true)[0];
                langs.Rows.Cast<DataGridViewRow>().First(r => (string)r.Cells[2].Value == "Deutsch (German)").Cells[0].Value = true;
@@ -219,7 +221,7 @@ namespace Umbrella.Tests
       }
 
       [Fact]
-      public void WizardAbortsOnABadZipPasswordAFailedDownloadAndAFailingStep()
+      public void WizardAbortsOnCancelABadZipPasswordAFailedDownloadAndAFailingStep()
       {
          TabHost.OnUiThread(() =>
          {
@@ -238,6 +240,14 @@ namespace Umbrella.Tests
             Assert.Equal("Downloading installation files...", run.Pages.Last());
             Assert.Empty(run.Messages);
             Assert.Equal("SharePointNotInstalled", run.Panel);
+
+            foreach (string page in new[] { "Select Language Packs", "Downloading installation files..." })
+            {
+               run = RunWizard(list => { }, page);
+               Assert.Equal(page, run.Pages.Last());
+               Assert.Contains(run.Messages, m => m.StartsWith("Cancel installation"));
+               Assert.Equal("SharePointNotInstalled", run.Panel);
+            }
 
             var settings = Umbrella.SharePoint.Properties.Settings.Default;
             object psconfig = settings["PsConfigPath"];
