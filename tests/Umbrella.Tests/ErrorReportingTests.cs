@@ -15,12 +15,6 @@ namespace Umbrella.Tests
    {
       public ErrorReportingTests() { Standins.Init(); }
 
-      static void WaitFor(Func<bool> condition, string what)
-      {
-         for (int i = 0; i < 150 && !condition(); i++) Thread.Sleep(100);
-         Assert.True(condition(), what);
-      }
-
       [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
       static void ThrowingMethod() { throw new InvalidTimeZoneException("thrown for the test"); }
 
@@ -39,7 +33,7 @@ namespace Umbrella.Tests
          LogManager.GetLogger(typeof(ErrorReportingTests)).Warn("only a warning");
          var logged = new ErrorReportingSingleton.ErrorInfo { ClassName = typeof(ErrorReportingTests).FullName, MethodName = "ErrorsArePersistedOncePerHashAndSubmitted", ErrorType = "LoggingEvent" };
 
-         WaitFor(() => File.Exists(Path.Combine(dir.FullName, report.PersitedErrorFilename)) && File.Exists(Path.Combine(dir.FullName, logged.PersitedErrorFilename)), "errors persisted");
+         Standins.WaitFor(() => File.Exists(Path.Combine(dir.FullName, report.PersitedErrorFilename)) && File.Exists(Path.Combine(dir.FullName, logged.PersitedErrorFilename)), "errors persisted", 15);
          Assert.Equal(1, dir.GetFiles(report.PersitedErrorFilename).Length);
 
          var progress = new List<int>();
@@ -48,7 +42,7 @@ namespace Umbrella.Tests
          try
          {
             errors.StartSubmittingErrors();
-            WaitFor(() => !File.Exists(Path.Combine(dir.FullName, report.PersitedErrorFilename)) && !File.Exists(Path.Combine(dir.FullName, logged.PersitedErrorFilename)), "errors submitted");
+            Standins.WaitFor(() => !File.Exists(Path.Combine(dir.FullName, report.PersitedErrorFilename)) && !File.Exists(Path.Combine(dir.FullName, logged.PersitedErrorFilename)), "errors submitted", 15);
             errors.StopSubmittingErrors(true);
          }
          finally { errors.OnErrorSubmitted -= onSubmitted; }

@@ -27,12 +27,6 @@ namespace Umbrella.Tests
          finally { ((System.ServiceModel.IClientChannel)channel).Close(); }
       }
 
-      static void WaitFor(Func<bool> condition, string what)
-      {
-         for (int i = 0; i < 300 && !condition(); i++) Thread.Sleep(100);
-         Assert.True(condition(), what);
-      }
-
       static ReleaseInfo Release(int id) { return new ReleaseInfo { ProductId = UmbrellaVersion.ProductId, ReleaseId = id, VersionString = "0.0." + id, ReleaseUrl = "https://umbrella.example/r" + id }; }
 
       [Fact]
@@ -49,10 +43,10 @@ namespace Umbrella.Tests
             {
                Call(f, s => { s.Idle(); return 0; });
                // the timer's first check runs by itself
-               WaitFor(() => Call(f, s => s.GetLastUpdateCheck()) > started, "timer check");
+               Standins.WaitFor(() => Call(f, s => s.GetLastUpdateCheck()) > started, "timer check", 30);
                // errors left from earlier runs go first
                Call(f, s => { s.SetAllSettings(new SettingsAll { ErrorReportsSubmissionEnabled = true }); return 0; });
-               WaitFor(() => Call(f, s => s.GetErrorReportingStatus()).Unsubmitted == 0, "earlier errors submitted");
+               Standins.WaitFor(() => Call(f, s => s.GetErrorReportingStatus()).Unsubmitted == 0, "earlier errors submitted", 30);
                Call(f, s => { s.SetAllSettings(new SettingsAll { ErrorReportsSubmissionEnabled = false }); return 0; });
 
                Standins.WriteReleases(Release(2), Release(9));
@@ -71,12 +65,12 @@ namespace Umbrella.Tests
                File.WriteAllText(Standins.ReleasesFile, "not a releases file");
                Assert.ThrowsAny<Exception>(() => Call(f, s => s.CheckNewerVersionNow()));
                Assert.Equal(lastCheck, Call(f, s => s.GetLastUpdateCheck()));
-               WaitFor(() => Call(f, s => s.GetErrorReportingStatus()).Unsubmitted >= 3, "errors of the check, the manual check and the call persisted");
+               Standins.WaitFor(() => Call(f, s => s.GetErrorReportingStatus()).Unsubmitted >= 3, "errors of the check, the manual check and the call persisted", 30);
                Standins.WriteReleases(Release(3));
                int submittedBefore = Call(f, s => s.GetErrorReportingStatus()).Submitted;
 
                Call(f, s => { s.SetErrorReportsSubmissionEnabled(true); return 0; });
-               WaitFor(() => Call(f, s => s.GetErrorReportingStatus()).Unsubmitted == 0, "errors submitted");
+               Standins.WaitFor(() => Call(f, s => s.GetErrorReportingStatus()).Unsubmitted == 0, "errors submitted", 30);
                var status = Call(f, s => s.GetErrorReportingStatus());
                Assert.True(status.Submitted > submittedBefore, "submitted count");
                Assert.False(status.IsSubmitting);

@@ -2,6 +2,7 @@ using System;
 using System.IO;
 using Instances.Contracts;
 using Instances.Standin;
+using Xunit;
 
 namespace Umbrella.Tests
 {
@@ -81,6 +82,13 @@ namespace Umbrella.Tests
             try { Body(); }
             catch (Exception ex) { throw new Exception(ex.ToString()); }
          }
+      }
+
+      public static void WaitFor(Func<bool> condition, string what, int seconds)
+      {
+         DateTime end = DateTime.Now.AddSeconds(seconds);
+         while (!condition() && DateTime.Now < end) System.Threading.Thread.Sleep(100);
+         Assert.True(condition(), what);
       }
 
       public static void DefineService()

@@ -27,9 +27,9 @@ namespace Umbrella.Whs.WhsAddin.SettingsControls
             new ToolTip().SetToolTip(openReleaseLink, Properties.Resources.txtUpdateAvailableButtonTooltip);
             searchNowLink.LinkClicked += (s, e) => SearchNow();
             openReleaseLink.LinkClicked += (s, e) => _tab.Services.OpenUrl(Convert.ToString(openReleaseLink.Tag));
-            searchBgWorker.DoWork += (s, e) => e.Result = _singletonService.Channel.CheckNewerVersionNow();
+            searchBgWorker.DoWork += (s, e) => _singletonService.Channel.CheckNewerVersionNow();
             searchBgWorker.RunWorkerCompleted += searchBgWorker_RunWorkerCompleted;
-            Load += (s, e) => ShowStatus(_singletonService.Channel.GetLastUpdateCheck(), _singletonService.Channel.GetNewerVersion());
+            Load += (s, e) => ShowStatus();
         }
 
         private void SearchNow()
@@ -49,11 +49,16 @@ namespace Umbrella.Whs.WhsAddin.SettingsControls
                 _log.Error("Failed to search for updates", e.Error);
                 QMessageBox.Show(e.Error.Message, Properties.Resources.txtManualUpdateSearchFailed, MessageBoxButtons.OK, MessageBoxIcon.Error);
             }
-            ShowStatus(_singletonService.Channel.GetLastUpdateCheck(), _singletonService.Channel.GetNewerVersion());
+            ShowStatus();
         }
 
-        private void ShowStatus(DateTime lastCheck, ReleaseInfo newer)
+        /// <summary>
+        /// Shows the service's last check and newer version.
+        /// </summary>
+        private void ShowStatus()
         {
+            DateTime lastCheck = _singletonService.Channel.GetLastUpdateCheck();
+            ReleaseInfo newer = _singletonService.Channel.GetNewerVersion();
             openReleaseLink.Visible = newer != null;
             if (lastCheck == DateTime.MinValue)
             {
