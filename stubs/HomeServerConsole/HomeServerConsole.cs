@@ -22,6 +22,10 @@ namespace HomeServerConsole
       public SettingsWindow(Assembly addin)
       {
          Text = "Windows Home Server Settings";
+         // The add-in's designers lay out for 6 x 13 pixels a character (AutoScaleDimensions), the
+         // measures of the home server's console font; mono's sans-serif font has them at 7.5
+         // points, so the tab's panels keep their designed sizes instead of growing past the tab.
+         Font = new Font(FontFamily.GenericSansSerif, 7.5F);
          ClientSize = new Size(420, 490);
          StartPosition = FormStartPosition.CenterScreen;
          var buttons = new FlowLayoutPanel { Dock = DockStyle.Bottom, Height = 40, FlowDirection = FlowDirection.RightToLeft, Padding = new Padding(6) };

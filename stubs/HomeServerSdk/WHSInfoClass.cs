@@ -1,6 +1,7 @@
 // Stand-in for the Windows Home Server SDK (Microsoft.HomeServer.SDK.Interop.v1): only the members
 // that the project calls. Application folders are directories under the root that the environment
-// variable WHS_ROOT names (default: <temp>/whs); the domain name is read from <root>/domain.txt and
+// variable WHS_ROOT names (default: <temp>/whs); the domain name is read from <root>/domain.txt (an
+// absolute address such as https://myhome.homeserver.example, which WebsiteManager reads as a Uri) and
 // the home computers from <root>/computers.txt ("name ip online" a line, online 1 or 0).
 // Notifications are printed and kept as files in <root>/notifications while shown.
 using System;

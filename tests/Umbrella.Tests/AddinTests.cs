@@ -142,7 +142,10 @@ namespace Umbrella.Tests
                {
                   TabHost.Pump(() => host.Find<Label>("serviceStatusLabel").Text == "Stopped", "stopped after the failed start");
                   Assert.Contains("Starting service failed", messages);
-                  Assert.True(host.Find<LinkLabel>("startServiceLink").Visible && host.Find<LinkLabel>("startServiceLink").Enabled);
+                  var link = host.Find<LinkLabel>("startServiceLink");
+                  Assert.True(link.Visible && link.Enabled);
+                  var panel = link.Parent.Parent;
+                  Assert.True(panel.ClientRectangle.Contains(panel.RectangleToClient(link.RectangleToScreen(link.ClientRectangle))), "link inside the panel");
                }
 
                SetSharePoint(false, false);

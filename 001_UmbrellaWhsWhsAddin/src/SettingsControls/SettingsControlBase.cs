@@ -8,7 +8,8 @@ namespace Umbrella.Whs.WhsAddin.SettingsControls
     /// <summary>
     /// Base of every panel of the settings tab: the tab, a logger named after the panel, a client
     /// of the Umbrella service (disposed with the panel) and the line box that the panel's designer
-    /// code fills.
+    /// code fills. Panel and line box start 355 pixels wide, as the designers make them, and high
+    /// enough for the panels whose designers set no size; a designer's own size overrides it.
     /// </summary>
     public class SettingsControlBase : UserControl
     {
@@ -21,6 +22,7 @@ namespace Umbrella.Whs.WhsAddin.SettingsControls
         {
             _tab = tab;
             _log = LogManager.GetLogger(GetType());
+            Size = lineBox.Size = new System.Drawing.Size(355, 100);
             Controls.Add(lineBox);
         }
 
