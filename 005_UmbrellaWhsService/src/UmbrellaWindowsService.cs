@@ -1,3 +1,4 @@
+using System;
 using System.ServiceModel;
 using System.ServiceProcess;
 using Umbrella.Whs.Logging;
@@ -12,6 +13,7 @@ namespace Umbrella.Whs.Service
 	/// </summary>
 	public sealed class UmbrellaWindowsService : ServiceBase
 	{
+		private readonly log4net.ILog _log = log4net.LogManager.GetLogger(typeof(UmbrellaWindowsService));
 		private ServiceHost _host;
 
 		public UmbrellaWindowsService()
@@ -21,17 +23,41 @@ namespace Umbrella.Whs.Service
 
 		protected override void OnStart(string[] args)
 		{
-			LogFactory.Configure("Service");
-			_host = new ServiceHost(typeof(SingletonService));
-			_host.AddServiceEndpoint(typeof(ISingletonService), SingletonServiceFactory.CreateBinding(), Umbrella.Whs.Properties.Settings.Default.SingletonServiceEndpoint);
-			_host.Open();
-			var updateChecker = UpdateChecker.Instance;
-			var errorReportingStats = ErrorReportingStats.Instance;
+			try
+			{
+				LogFactory.Configure("Service");
+				string endpoint = Umbrella.Whs.Properties.Settings.Default.SingletonServiceEndpoint;
+				_log.Info("Starting service, opening " + endpoint + " ...");
+				_host = new ServiceHost(typeof(SingletonService));
+				_host.AddServiceEndpoint(typeof(ISingletonService), SingletonServiceFactory.CreateBinding(), endpoint);
+				_host.Open();
+				// The first access to Instance creates the update checker, which starts its timer.
+				var updateChecker = UpdateChecker.Instance;
+				// The first access to Instance creates the error-reporting statistics, which start
+				// submitting error reports when that is enabled.
+				var errorReportingStats = ErrorReportingStats.Instance;
+				_log.Info("Service started");
+			}
+			catch (Exception ex)
+			{
+				_log.Fatal("Failed to start service", ex);
+				throw;
+			}
 		}
 
 		protected override void OnStop()
 		{
-			_host.Close();
+			try
+			{
+				_log.Info("Stopping service, closing the endpoint ...");
+				_host.Close();
+				_log.Info("Service stopped");
+			}
+			catch (Exception ex)
+			{
+				_log.Fatal("Failed to stop service", ex);
+				throw;
+			}
 		}
 
 		public static void Main()

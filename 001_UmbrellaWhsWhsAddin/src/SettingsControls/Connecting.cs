@@ -1,7 +1,5 @@
 using System;
 using System.ComponentModel;
-using System.Drawing;
-using System.Windows.Forms;
 using Umbrella.SharePoint;
 
 namespace Umbrella.Whs.WhsAddin.SettingsControls
@@ -10,21 +8,33 @@ namespace Umbrella.Whs.WhsAddin.SettingsControls
     /// Shows that the tab is connecting to SharePoint, decides in the background which state
     /// SharePoint is in and moves the tab on to it.
     /// </summary>
-    public class Connecting : SettingsControlBase
+    public partial class Connecting : SettingsControlBase
     {
-        private readonly Label statusLabel = new Label { Name = "statusLabel", Location = new Point(46, 30), Size = new Size(295, 30) };
-        private readonly BackgroundWorker decideBgWorker = new BackgroundWorker();
-
         public Connecting(UmbrellaSettingsTab tab) : base(tab)
         {
-            Size = lineBox.Size = new Size(355, 80);
-            lineBox.Title = "SharePoint";
-            lineBox.Controls.Add(new PictureBox { Image = Properties.Resources.imgProgressAnim, Location = new Point(16, 30), Size = new Size(24, 24), SizeMode = PictureBoxSizeMode.StretchImage });
-            lineBox.Controls.Add(statusLabel);
-            statusLabel.Text = Properties.Resources.txtLoading;
-            decideBgWorker.DoWork += (s, e) => e.Result = DecideState(new InstallationManager(), Properties.Settings.Default.DebugForceSharePointNotUmbrellaMode);
-            decideBgWorker.RunWorkerCompleted += decideBgWorker_RunWorkerCompleted;
-            Load += (s, e) => decideBgWorker.RunWorkerAsync();
+            if (_log.IsDebugEnabled) _log.Debug("Initialization start");
+            try
+            {
+                InitializeComponent();
+                statusLabel.Text = Properties.Resources.txtLoading;
+
+                if (_log.IsDebugEnabled) _log.Debug("Initialization done");
+            }
+            catch (Exception ex)
+            {
+                _log.Fatal("Failed to initialize", ex);
+                throw;
+            }
+        }
+
+        private void Connecting_Load(object sender, EventArgs e)
+        {
+            decideBgWorker.RunWorkerAsync();
+        }
+
+        private void decideBgWorker_DoWork(object sender, DoWorkEventArgs e)
+        {
+            e.Result = DecideState(new InstallationManager(), Properties.Settings.Default.DebugForceSharePointNotUmbrellaMode);
         }
 
         /// <summary>

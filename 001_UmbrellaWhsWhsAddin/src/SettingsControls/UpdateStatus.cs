@@ -1,6 +1,5 @@
 using System;
 using System.ComponentModel;
-using System.Drawing;
 using System.Windows.Forms;
 using Instances.Contracts;
 using Microsoft.HomeServer.Controls;
@@ -11,25 +10,43 @@ namespace Umbrella.Whs.WhsAddin.SettingsControls
     /// Shows when the service last checked for updates and whether a newer version exists, with a
     /// link that searches now and, where one exists, a link to the newer release.
     /// </summary>
-    public class UpdateStatus : SettingsControlBase
+    public partial class UpdateStatus : SettingsControlBase
     {
-        private readonly PictureBox statusImage = new PictureBox { Location = new Point(16, 26), Size = new Size(24, 24), SizeMode = PictureBoxSizeMode.StretchImage };
-        private readonly Label statusLabel = new Label { Name = "updateStatusLabel", Location = new Point(46, 26), Size = new Size(295, 54) };
-        private readonly LinkLabel searchNowLink = new LinkLabel { Name = "searchNowLink", Location = new Point(46, 84), AutoSize = true, Text = "Search for updates now" };
-        private readonly LinkLabel openReleaseLink = new LinkLabel { Name = "openReleaseLink", Location = new Point(190, 84), AutoSize = true, Text = "Download", Visible = false };
-        private readonly BackgroundWorker searchBgWorker = new BackgroundWorker();
-
         public UpdateStatus(UmbrellaSettingsTab tab) : base(tab)
         {
-            Size = lineBox.Size = new Size(355, 110);
-            lineBox.Title = "Updates";
-            lineBox.Controls.AddRange(new Control[] { statusImage, statusLabel, searchNowLink, openReleaseLink });
-            new ToolTip().SetToolTip(openReleaseLink, Properties.Resources.txtUpdateAvailableButtonTooltip);
-            searchNowLink.LinkClicked += (s, e) => SearchNow();
-            openReleaseLink.LinkClicked += (s, e) => _tab.Services.OpenUrl(Convert.ToString(openReleaseLink.Tag));
-            searchBgWorker.DoWork += (s, e) => _singletonService.Channel.CheckNewerVersionNow();
-            searchBgWorker.RunWorkerCompleted += searchBgWorker_RunWorkerCompleted;
-            Load += (s, e) => ShowStatus();
+            if (_log.IsDebugEnabled) _log.Debug("Initialization start");
+            try
+            {
+                InitializeComponent();
+                toolTip.SetToolTip(openReleaseLink, Properties.Resources.txtUpdateAvailableButtonTooltip);
+
+                if (_log.IsDebugEnabled) _log.Debug("Initialization done");
+            }
+            catch (Exception ex)
+            {
+                _log.Fatal("Failed to initialize", ex);
+                throw;
+            }
+        }
+
+        private void UpdateStatus_Load(object sender, EventArgs e)
+        {
+            ShowStatus();
+        }
+
+        private void searchNowLink_LinkClicked(object sender, LinkLabelLinkClickedEventArgs e)
+        {
+            SearchNow();
+        }
+
+        private void openReleaseLink_LinkClicked(object sender, LinkLabelLinkClickedEventArgs e)
+        {
+            _tab.Services.OpenUrl(Convert.ToString(openReleaseLink.Tag));
+        }
+
+        private void searchBgWorker_DoWork(object sender, DoWorkEventArgs e)
+        {
+            _singletonService.Channel.CheckNewerVersionNow();
         }
 
         private void SearchNow()
