@@ -34,11 +34,6 @@ namespace Umbrella.Whs.WhsAddin.SettingsControls
             ShowStatus();
         }
 
-        private void searchNowLink_LinkClicked(object sender, LinkLabelLinkClickedEventArgs e)
-        {
-            SearchNow();
-        }
-
         private void openReleaseLink_LinkClicked(object sender, LinkLabelLinkClickedEventArgs e)
         {
             _tab.Services.OpenUrl(Convert.ToString(openReleaseLink.Tag));
@@ -49,7 +44,7 @@ namespace Umbrella.Whs.WhsAddin.SettingsControls
             _singletonService.Channel.CheckNewerVersionNow();
         }
 
-        private void SearchNow()
+        private void searchNowLink_LinkClicked(object sender, LinkLabelLinkClickedEventArgs e)
         {
             searchNowLink.Enabled = false;
             statusImage.Image = Properties.Resources.imgProgressAnim;
