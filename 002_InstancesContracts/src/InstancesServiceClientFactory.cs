@@ -59,12 +59,13 @@ namespace Instances.Contracts
     }
 
     /// <summary>
-    /// Close can throw when the factory is faulted; the Faulted handler only logs.
+    /// Close throws when the factory is faulted, so a faulted one is aborted; the Faulted handler
+    /// only logs.
     /// </summary>
     public void Dispose()
     {
       if (_factory != null) {
-        _factory.Close();
+        if (_factory.State == CommunicationState.Faulted) _factory.Abort(); else _factory.Close();
       }
     }
 

@@ -61,8 +61,9 @@ namespace Umbrella.SharePoint
         /// </summary>
         public static SharePointServiceAccount Load()
         {
-            RegistryKey key = UmbrellaRegistry.OpenKey();
-            byte[] outbuf = key.GetValue(SharePointUserPasswordName) as byte[];
+            byte[] outbuf;
+            using (RegistryKey key = UmbrellaRegistry.OpenKey())
+                outbuf = key.GetValue(SharePointUserPasswordName) as byte[];
             if (outbuf == null)
                 throw new InvalidOperationException("no password stored");
 
@@ -118,8 +119,8 @@ namespace Umbrella.SharePoint
             }
 
             byte[] encbuf = Obviex.CipherLite.Dpapi.Encrypt(Dpapi.KeyType.MachineKey, Salt, pasw);
-            RegistryKey key = UmbrellaRegistry.OpenKey();
-            key.SetValue(SharePointUserPasswordName, encbuf, RegistryValueKind.Binary);
+            using (RegistryKey key = UmbrellaRegistry.OpenKey())
+                key.SetValue(SharePointUserPasswordName, encbuf, RegistryValueKind.Binary);
 
             var sec = new SecureString();
             foreach (var ch in pasw.ToCharArray())

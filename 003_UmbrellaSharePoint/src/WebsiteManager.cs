@@ -165,8 +165,8 @@ namespace Umbrella.SharePoint
                 // configure self-site creation for all our users
                 umbApp.SelfServiceSiteCreationEnabled = true;
 
-                // configure SharePoint web.config modifications
-                foreach (SPWebConfigModification mod in GetEnableDebuggingWebConfigModifications())
+                // configure SharePoint web.config modifications: no debugging details for remote visitors
+                foreach (SPWebConfigModification mod in GetDisableDebuggingWebConfigModifications())
                 {
                     umbApp.WebConfigModifications.Add(mod);
                 }
@@ -221,7 +221,7 @@ namespace Umbrella.SharePoint
         }
 
         // web.config modification sequence base
-        private SPWebConfigModification[] GetEnableDebuggingWebConfigModifications()
+        private SPWebConfigModification[] GetDisableDebuggingWebConfigModifications()
         {
             int sequenceBase = 200;
             return new[] {
@@ -229,7 +229,7 @@ namespace Umbrella.SharePoint
                 {
                     Name = "debug",
                     Path = "/configuration/system.web/compilation",
-                    Value = "true",
+                    Value = "false",
                     Type = SPWebConfigModification.SPWebConfigModificationType.EnsureAttribute,
                     Owner = Resources.txtWebConfigModificationsOwner,
                     Sequence = (uint)++sequenceBase
@@ -238,7 +238,7 @@ namespace Umbrella.SharePoint
                 {
                     Name = "AllowPageLevelTrace",
                     Path = "/configuration/SharePoint/SafeMode",
-                    Value = "true",
+                    Value = "false",
                     Type = SPWebConfigModification.SPWebConfigModificationType.EnsureAttribute,
                     Owner = Resources.txtWebConfigModificationsOwner,
                     Sequence = (uint)++sequenceBase
@@ -247,7 +247,7 @@ namespace Umbrella.SharePoint
                 {
                     Name = "mode",
                     Path = "/configuration/system.web/customErrors",
-                    Value = "Off",
+                    Value = "RemoteOnly",
                     Type = SPWebConfigModification.SPWebConfigModificationType.EnsureAttribute,
                     Owner = Resources.txtWebConfigModificationsOwner,
                     Sequence = (uint)++sequenceBase

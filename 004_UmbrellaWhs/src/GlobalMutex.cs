@@ -13,14 +13,14 @@ namespace Umbrella.Whs
 	{
 		private static readonly MutexSecurity _security;
 		/// <summary>
-		/// Everyone may wait on and take the mutex but is denied changing its permissions, so no
-		/// user can lock others out by rewriting the ACL.
+		/// Everyone may wait on, take and release the mutex but is denied changing its permissions,
+		/// so no user can lock others out by rewriting the ACL.
 		/// </summary>
 		static GlobalMutex()
 		{
 			SecurityIdentifier sid = new SecurityIdentifier(WellKnownSidType.WorldSid, null);
 			MutexSecurity msec = new MutexSecurity();
-			MutexAccessRule rule = new MutexAccessRule(sid, MutexRights.TakeOwnership | MutexRights.Synchronize, AccessControlType.Allow);
+			MutexAccessRule rule = new MutexAccessRule(sid, MutexRights.TakeOwnership | MutexRights.Synchronize | MutexRights.Modify, AccessControlType.Allow);
 			msec.AddAccessRule(rule);
 			rule = new MutexAccessRule(sid, MutexRights.ChangePermissions, AccessControlType.Deny);
 			msec.AddAccessRule(rule);
@@ -35,14 +35,14 @@ namespace Umbrella.Whs
 				string mid = "Global\\" + id.ToString("N");
 				try
 				{
-					_mutex = Mutex.OpenExisting(mid, MutexRights.TakeOwnership | MutexRights.Synchronize);
+					// Modify is the right that ReleaseMutex needs.
+					_mutex = Mutex.OpenExisting(mid, MutexRights.TakeOwnership | MutexRights.Synchronize | MutexRights.Modify);
 				}
 				catch (WaitHandleCannotBeOpenedException)
 				{
 					bool first;
-					// Created with initial ownership, so the creating thread already holds the
-					// mutex once.
-					_mutex = new Mutex(true, mid, out first, _security);
+					// Created without initial ownership; only a lock block holds the mutex.
+					_mutex = new Mutex(false, mid, out first, _security);
 				}
 			}
 		}
@@ -116,6 +116,7 @@ namespace Umbrella.Whs
 				}
 				catch (ApplicationException) // maybe mutex haven't been aquired by this process
 				{ }
+				_mutex.Close();
 			}
 		}
 	}

@@ -24,10 +24,18 @@ namespace Umbrella.Whs
         }
 
         /// <summary>
-        /// This constructor does not restore ExitCode, so it reads 0 after deserialization.
+        /// Restores ExitCode, which GetObjectData saves.
         /// </summary>
         protected ProcessFailedException(SerializationInfo info, StreamingContext context)
             : base(info, context)
-        { }
+        {
+            ExitCode = info.GetInt32("ExitCode");
+        }
+
+        public override void GetObjectData(SerializationInfo info, StreamingContext context)
+        {
+            base.GetObjectData(info, context);
+            info.AddValue("ExitCode", ExitCode);
+        }
     }
 }

@@ -69,30 +69,32 @@ namespace Umbrella.Whs
                                   RedirectStandardError = _log.IsWarnEnabled,
                               };
 
-                var process = new Process();
-                process.StartInfo = psi;
-                if (_log.IsDebugEnabled)
+                using (var process = new Process())
                 {
-                    process.OutputDataReceived += p_OutputDataReceived;
+                    process.StartInfo = psi;
+                    if (_log.IsDebugEnabled)
+                    {
+                        process.OutputDataReceived += p_OutputDataReceived;
+                    }
+                    if (_log.IsWarnEnabled)
+                    {
+                        process.ErrorDataReceived += p_ErrorDataReceived;
+                    }
+
+                    if (!process.Start()) throw new Exception("Failed to start process");
+
+                    // Async reading may only start after Start(), and only on a redirected stream.
+                    // Otherwise it throws InvalidOperationException.
+                    if (psi.RedirectStandardOutput) process.BeginOutputReadLine();
+                    if (psi.RedirectStandardError) process.BeginErrorReadLine();
+
+                    // This has no timeout, so a hung program blocks the caller. The parameterless wait
+                    // also lets the async readers drain.
+                    process.WaitForExit();
+                    _log.Info("Exit code: " + process.ExitCode);
+                    if (process.ExitCode != 0)
+                        throw new ProcessFailedException(process.ExitCode);
                 }
-                if (_log.IsWarnEnabled)
-                {
-                    process.ErrorDataReceived += p_ErrorDataReceived;
-                }
-
-                if (!process.Start()) throw new Exception("Failed to start process");
-
-                // Async reading may only start after Start(), and only on a redirected stream.
-                // Otherwise it throws InvalidOperationException.
-                if (psi.RedirectStandardOutput) process.BeginOutputReadLine();
-                if (psi.RedirectStandardError) process.BeginErrorReadLine();
-
-                // This has no timeout, so a hung program blocks the caller. The parameterless wait
-                // also lets the async readers drain.
-                process.WaitForExit();
-                _log.Info("Exit code: " + process.ExitCode);
-                if (process.ExitCode != 0)
-                    throw new ProcessFailedException(process.ExitCode);
             }
             catch (Exception ex)
             {

@@ -32,23 +32,26 @@ namespace Umbrella.Whs
          // Cached after the first read, so the registry is touched only once per process.
          if (_instanceGuid != Guid.Empty) return _instanceGuid;
 
-         RegistryKey key = UmbrellaRegistry.OpenKey();
-         string instanceId = key.GetValue(InstanceIdName) as string;
-         // A machine-wide named mutex serialises first-time creation across processes, and the
-         // value is reread inside it so only one GUID is ever written.
-         if (string.IsNullOrEmpty(instanceId))
-            using (new GlobalMutex(GlobalMutexGuid).ForceLock)
-            {
-               instanceId = key.GetValue(InstanceIdName) as string;
-               if (string.IsNullOrEmpty(instanceId))
+         string instanceId;
+         using (RegistryKey key = UmbrellaRegistry.OpenKey())
+         {
+            instanceId = key.GetValue(InstanceIdName) as string;
+            // A machine-wide named mutex serialises first-time creation across processes, and the
+            // value is reread inside it so only one GUID is ever written.
+            if (string.IsNullOrEmpty(instanceId))
+               using (new GlobalMutex(GlobalMutexGuid).ForceLock)
                {
-                  _instanceGuid = Guid.NewGuid();
-                  instanceId = _instanceGuid.ToString();
-                  key.SetValue(InstanceIdName, instanceId);
-                  // Recursion returns the freshly cached GUID through the early exit at the top.
-                  return GetInstanceId();
+                  instanceId = key.GetValue(InstanceIdName) as string;
+                  if (string.IsNullOrEmpty(instanceId))
+                  {
+                     _instanceGuid = Guid.NewGuid();
+                     instanceId = _instanceGuid.ToString();
+                     key.SetValue(InstanceIdName, instanceId);
+                     // Recursion returns the freshly cached GUID through the early exit at the top.
+                     return GetInstanceId();
+                  }
                }
-            }
+         }
          _instanceGuid = new Guid(instanceId);
          return _instanceGuid;
       }

@@ -15,7 +15,7 @@ namespace Umbrella.Whs
    public sealed class UserRecognizeWait : IDisposable
    {
       Thread _dialogThread;
-      SimpleUserWaitDialog _dialog;
+      volatile SimpleUserWaitDialog _dialog;
       string _title;
       DateTime _start = DateTime.Now;
 
@@ -54,8 +54,10 @@ namespace Umbrella.Whs
          TimeSpan passed = DateTime.Now - _start;
          if (timerInterval > passed)
             Thread.Sleep(timerInterval - passed);
-         // Null when no dialog was requested, or when the thread had not yet created it, in which
-         // case the thread is not joined.
+         // A dialog that its thread has not created yet is waited for, so it is closed too; null
+         // when no dialog was requested or its thread failed.
+         while (_dialogThread != null && _dialog == null && _dialogThread.IsAlive)
+            Thread.Sleep(10);
          if(_dialog != null)
          {
             _dialog.Close();
@@ -72,7 +74,7 @@ namespace Umbrella.Whs
    {
      
       /// <summary>
-      /// One shared instance; ComputeHash on it is not documented as thread-safe.
+      /// One shared instance; ComputeHash on it is not thread-safe, so it is called under a lock.
       /// </summary>
       static readonly SHA1CryptoServiceProvider _sha1 = new SHA1CryptoServiceProvider();
 
@@ -123,7 +125,8 @@ namespace Umbrella.Whs
       public static string CreateId(params string[] data)
       {
          string s = string.Join("\n", data);
-         byte[] rawHash = _sha1.ComputeHash(Encoding.UTF8.GetBytes(s));
+         byte[] rawHash;
+         lock (_sha1) rawHash = _sha1.ComputeHash(Encoding.UTF8.GetBytes(s));
 
          return BitConverter.ToString(rawHash).Replace("-", string.Empty).ToLower();
       }

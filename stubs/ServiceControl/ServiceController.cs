@@ -18,7 +18,6 @@ namespace System.ServiceProcess
       readonly string _name;
       ServiceControllerStatus? _status;
       Process _starting;
-      bool _pendingShown;
 
       public ServiceController(string name)
       {
@@ -69,12 +68,7 @@ namespace System.ServiceProcess
       public void Refresh()
       {
          bool answers = Answers();
-         if (_starting != null && !_pendingShown)
-         {
-            _pendingShown = true;
-            _status = ServiceControllerStatus.StartPending;
-         }
-         else if (_starting != null && !answers && !(_starting.HasExited && _starting.ExitCode != 0))
+         if (_starting != null && !answers && !(_starting.HasExited && _starting.ExitCode != 0))
             _status = ServiceControllerStatus.StartPending;
          else
          {
@@ -89,7 +83,6 @@ namespace System.ServiceProcess
          if (Answers()) throw new InvalidOperationException("An instance of the service is already running.");
          Console.WriteLine("[Service control] starting {0}", _name);
          _starting = Shell(start);
-         _pendingShown = false;
          _status = ServiceControllerStatus.StartPending;
       }
 

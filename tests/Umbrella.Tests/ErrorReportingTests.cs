@@ -5,6 +5,7 @@ using System.Linq;
 using System.Threading;
 using Instances.Standin;
 using log4net;
+using log4net.Core;
 using Umbrella.Whs.ErrorReporting;
 using Umbrella.Whs.Logging;
 using Xunit;
@@ -55,6 +56,33 @@ namespace Umbrella.Tests
          {
             Assert.Equal(0, progress[0]);
             Assert.Contains(2, progress);
+         }
+      }
+
+      /// <summary>Rounds of eight threads that add errors at once; each round waits for its files.</summary>
+      [Fact]
+      public void ErrorsFromManyThreadsAreAllPersisted()
+      {
+         var errors = ErrorReportingSingleton.Instance;
+         string dir = ErrorReportingSingleton.ErrorReportingBaseDirPath;
+         for (int round = 0; round < 4; round++)
+         {
+            var names = new List<string>();
+            var threads = new List<Thread>();
+            using (var go = new ManualResetEventSlim())
+            {
+               for (int t = 0; t < 8; t++)
+               {
+                  var events = Enumerable.Range(0, 120).Select(i => new LoggingEvent(new LoggingEventData { LocationInfo = new LocationInfo("Thread" + t, "Error" + round + "." + i, "", ""), Message = "concurrent", TimeStampUtc = DateTime.UtcNow })).ToList();
+                  names.AddRange(events.Select(e => new ErrorReportingSingleton.ErrorInfo { ClassName = e.LocationInformation.ClassName, MethodName = e.LocationInformation.MethodName, ErrorType = "LoggingEvent" }.PersitedErrorFilename));
+                  threads.Add(new Thread(() => { go.Wait(); events.ForEach(errors.AddLoggingEvent); }));
+               }
+               threads.ForEach(t => t.Start());
+               go.Set();
+               threads.ForEach(t => t.Join());
+            }
+            try { Standins.WaitFor(() => names.All(n => File.Exists(Path.Combine(dir, n))), "every error persisted", 20); }
+            finally { names.ForEach(n => File.Delete(Path.Combine(dir, n))); }
          }
       }
    }

@@ -76,6 +76,8 @@ namespace Umbrella.Tests
             Assert.True(app.SelfServiceSiteCreationEnabled);
             Assert.Empty(app.BlockedFileExtensions);
             Assert.Equal(3, app.WebConfigModifications.Count);
+            // no debug compilation, page tracing or detailed errors for remote visitors
+            Assert.All(app.WebConfigModifications, m => Assert.Contains(m.Value, new[] { "false", "RemoteOnly" }));
             Assert.Contains(app.AlternateUrls, u => u.UrlZone == SPUrlZone.Intranet && u.IncomingUrl == "https://" + Environment.MachineName + ":38080");
             Assert.Equal(2, app.AlternateUrls.Count(u => u.UrlZone == SPUrlZone.Internet));
 

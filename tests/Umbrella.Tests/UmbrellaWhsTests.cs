@@ -80,15 +80,23 @@ namespace Umbrella.Tests
       public void GlobalMutexLocksAgainstOtherThreads()
       {
          var id = Guid.NewGuid();
-         using (var mine = new GlobalMutex(id))
-         using (var forced = mine.ForceLock)
+         Func<bool> otherLocks = () =>
          {
-            Assert.True(forced.IsLocked);
-            bool otherLocked = true;
+            bool otherLocked = false;
             var t = new Thread(() => { using (var other = new GlobalMutex(id)) using (var l = other.TryLock(200)) otherLocked = l.IsLocked; });
             t.Start();
             t.Join();
-            Assert.False(otherLocked);
+            return otherLocked;
+         };
+         using (var mine = new GlobalMutex(id))
+         {
+            using (var forced = mine.ForceLock)
+            {
+               Assert.True(forced.IsLocked);
+               Assert.False(otherLocks());
+            }
+            // the creator holds the mutex only inside a lock block
+            Assert.True(otherLocks());
          }
       }
 
@@ -163,9 +171,12 @@ namespace Umbrella.Tests
          {
             Assert.Equal(SingletonServiceFactory.ServiceStatus.NotInstalled, factory.IsWindowsServiceRunning());
             File.WriteAllText(Path.Combine(dir, "Umbrella.service"),
-               "start=sleep 1; touch '" + flag + "'\nstop=rm -f '" + flag + "'\nquery=test -e '" + flag + "'\n");
+               "start=touch '" + flag + "'\nstop=rm -f '" + flag + "'\nquery=test -e '" + flag + "'\n");
             Assert.Equal(SingletonServiceFactory.ServiceStatus.Stopped, factory.IsWindowsServiceRunning());
-            factory.StartWindowsService();
+            // the service answers before any poll sees StartPending
+            var start = new Thread(() => { try { factory.StartWindowsService(); } catch { } }) { IsBackground = true };
+            start.Start();
+            Assert.True(start.Join(TimeSpan.FromSeconds(20)), "start returned");
             Assert.Equal(SingletonServiceFactory.ServiceStatus.Running, factory.IsWindowsServiceRunning());
             factory.StopWindowsService();
             Assert.Equal(SingletonServiceFactory.ServiceStatus.Stopped, factory.IsWindowsServiceRunning());

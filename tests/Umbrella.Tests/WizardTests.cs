@@ -141,6 +141,40 @@ namespace Umbrella.Tests
          });
       }
 
+      [Fact]
+      public void CancelDuringAnExtractionStartsNoQueuedOne()
+      {
+         TabHost.OnUiThread(() =>
+         {
+            var messages = new List<string>();
+            QMessageBox.Answer = (text, caption, buttons) => { messages.Add(caption); return buttons == MessageBoxButtons.YesNo ? DialogResult.Yes : DialogResult.OK; };
+            var installation = new InstallationManager();
+            try
+            {
+               using (var wizard = NewWizard())
+               using (var site = new DownloadSite.DownloadSite("http://127.0.0.1:38095/", Path.Combine(Standins.Root, "downloads")))
+               {
+                  Umbrella.SharePoint.Properties.Settings.Default["InstallationPackageListPath"] = site.PackageList;
+                  var files = new InstallationPackagesManager().GetInstallationFileList().ToList();
+                  installation.InstallationTempDir.Create();
+                  foreach (var f in files)
+                     System.IO.File.Copy(Path.Combine(Standins.Root, "downloads", f.GetZipFilename()), Path.Combine(installation.InstallationTempDir.FullName, f.GetZipFilename()), true);
+                  wizard.SelectedInstallationFiles = files;
+                  Control step30 = NewClient(wizard, "Step30_Download");
+                  step30.GetType().GetField("_toDownload", Any).SetValue(step30, new Queue<SharePointInstallationFile>());
+                  step30.GetType().GetField("_toExtract", Any).SetValue(step30, new Queue<SharePointInstallationFile>(files));
+                  step30.GetType().GetMethod("TriggerNextExtraction", Any).Invoke(step30, null);
+                  step30.GetType().GetMethod("Step30_Download_CancelButtonClick", Any).Invoke(step30, new object[] { null, EventArgs.Empty });
+                  var worker = (BackgroundWorker)Field(step30, "extractBgWorker");
+                  TabHost.Pump(() => !worker.IsBusy && !((System.Windows.Forms.Timer)Field(step30, "cancelObserverTimer")).Enabled, "cancelled");
+                  Assert.True(System.IO.File.Exists(Path.Combine(installation.InstallationTempDir.FullName, files[1].GetZipFilename())), "queued file not extracted");
+                  Assert.Contains("Installation aborted", messages);
+               }
+            }
+            finally { QMessageBox.Answer = null; installation.CleanupInstallationTempDir(); }
+         });
+      }
+
       sealed class WizardRun
       {
          public readonly List<string> Pages = new List<string>(), Messages = new List<string>();

@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Concurrent;
 using System.Collections.Generic;
 using System.Linq;
 using System.IO;
@@ -48,8 +49,10 @@ namespace Umbrella.Whs.ErrorReporting
 		Constants.ApplicationFolderDuplicatedPath + "/Errors/";
 		private readonly DirectoryInfo _baseDir = new DirectoryInfo(ErrorReportingBaseDirPath);
 
-		private Queue<ErrorInfo> _unsavedErrors = new Queue<ErrorInfo>();
-		private Queue<ErrorInfo> _filteredErrors = new Queue<ErrorInfo>();
+		// The queues are filled and emptied by different threads; the hash cache is read by the
+		// filter thread and changed by the persist thread under a lock on itself.
+		private ConcurrentQueue<ErrorInfo> _unsavedErrors = new ConcurrentQueue<ErrorInfo>();
+		private ConcurrentQueue<ErrorInfo> _filteredErrors = new ConcurrentQueue<ErrorInfo>();
 		private StringCollection _persistedErrorHashCache = new StringCollection();
 
 		private Thread _filterThread;
@@ -134,14 +137,16 @@ namespace Umbrella.Whs.ErrorReporting
 			while (_unsavedErrors.Count > 0)
 			{
 				if (_stopAllThreads) break;
-				var ei = _unsavedErrors.Dequeue();
+				ErrorInfo ei;
+				if (!_unsavedErrors.TryDequeue(out ei)) break;
 				try
 				{
 					// A hash in the cache was saved recently, so the repeat is dropped.
-					if (_persistedErrorHashCache.Contains(ei.ErrorHash))
-					{
-						continue;
-					}
+					lock (_persistedErrorHashCache)
+						if (_persistedErrorHashCache.Contains(ei.ErrorHash))
+						{
+							continue;
+						}
 					_filteredErrors.Enqueue(ei);
 				}
 				catch (Exception x)
@@ -169,11 +174,12 @@ namespace Umbrella.Whs.ErrorReporting
 			while (_filteredErrors.Count > 0)
 			{
 				if (_stopAllThreads) break;
-				var ei = _filteredErrors.Dequeue();
+				ErrorInfo ei;
+				if (!_filteredErrors.TryDequeue(out ei)) break;
 				try
 				{
 					// add this error to in memory cache
-					_persistedErrorHashCache.Add(ei.ErrorHash);
+					lock (_persistedErrorHashCache) _persistedErrorHashCache.Add(ei.ErrorHash);
 
 					// store error info on disk
 					FileInfo f = new FileInfo(System.IO.Path.Combine(_baseDir.FullName, ei.PersitedErrorFilename));
@@ -193,8 +199,9 @@ namespace Umbrella.Whs.ErrorReporting
 					}
 
 					// trim the cache to size limit in case we overflowed it
-					while (_persistedErrorHashCache.Count > PersistedErrorHashCacheSize)
-						_persistedErrorHashCache.RemoveAt(0);
+					lock (_persistedErrorHashCache)
+						while (_persistedErrorHashCache.Count > PersistedErrorHashCacheSize)
+							_persistedErrorHashCache.RemoveAt(0);
 				}
 				catch (Exception x)
 				{
@@ -293,7 +300,8 @@ namespace Umbrella.Whs.ErrorReporting
 				if (wait)
 				{
 					_filterThread.Join(10000);
-					_persistThread.Join(1);
+					// Lets a file being written end, so no partial file is left.
+					_persistThread.Join(10000);
 					_filterThread.Abort();
 					_persistThread.Abort();
 				}

@@ -56,10 +56,8 @@ namespace Umbrella.Whs.SingletonService
          try
          {
             _serviceController.Start();
-            // Waits with no timeout for StartPending; if the service jumps straight to Running
-            // first, this wait may never return.
-            _serviceController.WaitForStatus(ServiceControllerStatus.StartPending);
-            // The configured timeout only bounds the polling loop after StartPending is reached.
+            // The configured timeout bounds the wait for Running, which may come before any poll
+            // sees StartPending.
             DateTime endTime = DateTime.Now.Add(Settings.Default.SingeltonServiceStartStopTimeout);
             do
             {
@@ -138,9 +136,10 @@ namespace Umbrella.Whs.SingletonService
       {
          if (_factory != null)
          {
-            // Close on a faulted factory throws; Dispose does not catch this.
-            _factory.Close();
+            // Close on a faulted factory throws, so a faulted one is aborted.
+            if (_factory.State == CommunicationState.Faulted) _factory.Abort(); else _factory.Close();
          }
+         _serviceController.Dispose();
       }
 
       #endregion

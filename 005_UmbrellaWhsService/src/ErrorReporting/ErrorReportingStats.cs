@@ -59,12 +59,13 @@ namespace Umbrella.Whs.Service.ErrorReporting
 
         private void OnErrorSubmitted(ErrorReportingSingleton.ErrorInfo error, int index, int totalErrorCount)
         {
-            // An index of zero or less marks the start of a run. Progress resets and nothing is
-            // counted.
+            // An index of zero or less marks the start of a run. Progress and the last index reset
+            // and nothing is counted.
             if(index <= 0)
             {
                 IsSubmitting = true;
                 SubmittingProgress = 0;
+                _lastSubmittedErrorIndex = -1;
                 return;
             }
 

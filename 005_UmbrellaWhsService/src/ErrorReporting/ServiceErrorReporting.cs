@@ -68,6 +68,7 @@ namespace Umbrella.Whs.Service.ErrorReporting
 			{
 				IsSubmitting = true;
 				SubmittingProgress = 0;
+				_lastSubmittedErrorIndex = -1;
 				return;
 			}
 

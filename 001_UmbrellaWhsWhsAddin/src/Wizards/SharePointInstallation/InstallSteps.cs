@@ -54,9 +54,11 @@ namespace Umbrella.Whs.WhsAddin.Wizards.SharePointInstallation
             proc.Run();
 
             // start service
-            var svc = new ServiceController(@"mssql$microsoft##ssee");
-            // Only a Stopped service is started. Start on a running service throws.
-            if (svc.Status == ServiceControllerStatus.Stopped) svc.Start();
+            using (var svc = new ServiceController(@"mssql$microsoft##ssee"))
+            {
+                // Only a Stopped service is started. Start on a running service throws.
+                if (svc.Status == ServiceControllerStatus.Stopped) svc.Start();
+            }
 
         }
 

@@ -133,6 +133,8 @@ namespace Umbrella.Whs.WhsAddin.Wizards.SharePointInstallation {
 		}
 
 		private void ExtractByteProgression(string currentItemName, long currentItemBytesProcessed, long currentItemTotalBytes, byte currentItemPercent, long allFilesBytesProcessed, long allFilesTotalBytes, byte allFilesPercent, object userParams) {
+			// A confirmed cancel stops the extraction at its next progress report.
+			if (extractBgWorker.CancellationPending) throw new OperationCanceledException();
 			extractBgWorker.ReportProgress(allFilesPercent, userParams);
 		}
 
@@ -150,9 +152,13 @@ namespace Umbrella.Whs.WhsAddin.Wizards.SharePointInstallation {
 				Xceed.Zip.QuickZip.Unzip(zipFileInfo.FullName, extractDir.FullName, file.ZipPassword, true, true, true, null, new Xceed.Zip.QuickZip.ByteProgressionCallback(ExtractByteProgression), null, file, "*.*");
 				zipFileInfo.Delete();
 			} catch (Exception ex) {
+				e.Cancel = extractBgWorker.CancellationPending;
+				if (e.Cancel) return;
 				_log.Error("Failed to unzip installation files: " + zipFileInfo.FullName, ex);
 				throw;
 			}
+			// A cancel confirmed during the extraction starts no further one.
+			e.Cancel = extractBgWorker.CancellationPending;
 		}
 
 		void extractBgWorker_ProgressChanged(object sender, ProgressChangedEventArgs e) {
