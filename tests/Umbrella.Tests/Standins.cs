@@ -36,7 +36,7 @@ namespace Umbrella.Tests
             // Runs the console stand-in's Main (without arguments it returns at once): the console
             // becomes this domain's entry assembly, as when it loads the add-in.
             AppDomain.CurrentDomain.ExecuteAssembly(typeof(HomeServerConsole.SettingsWindow).Assembly.Location);
-            Environment.SetEnvironmentVariable("UMBRELLA_SERVICE_DIR", AppDomain.CurrentDomain.BaseDirectory.Replace(Path.Combine("tests", "Umbrella.Tests"), "005_UmbrellaWhsService"));
+            Environment.SetEnvironmentVariable("UMBRELLA_SERVICE_DIR", AppDomain.CurrentDomain.BaseDirectory.Replace(Path.Combine("tests", "Umbrella.Tests"), "Umbrella.Whs.Service"));
             // What a run's .config would carry, pointed at this run's stand-ins.
             SetSetting(typeof(InstancesServiceClientFactory), "Instances.Contracts.Properties.Settings", "InstancesServiceEndpoint", "http://127.0.0.1:38090/Instances/Services/Instances.svc");
             var whs = Umbrella.Whs.Properties.Settings.Default;
