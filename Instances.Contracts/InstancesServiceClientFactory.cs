@@ -14,7 +14,7 @@ namespace Instances.Contracts
       var addr = new Uri(Properties.Settings.Default.InstancesServiceEndpoint);
       // Transport security is applied only for an https address; any other scheme is sent without
       // encryption.
-      var type = addr.Scheme == "https";
+      var useTransportSecurity = addr.Scheme == "https";
       var binding = new BasicHttpBinding();
       // Replies over 1 MB (1048576 bytes) are rejected; the buffer pool may hold up to 8 MB.
       binding.MaxReceivedMessageSize = 1048576;
@@ -26,7 +26,7 @@ namespace Instances.Contracts
       binding.MessageEncoding = WSMessageEncoding.Mtom;
       // Streamed transfer with MTOM lets large messages be sent without buffering them whole.
       binding.TransferMode = TransferMode.Streamed;
-      if (type) {
+      if (useTransportSecurity) {
         binding.Security.Mode = BasicHttpSecurityMode.Transport;
         binding.Security.Transport.ClientCredentialType = HttpClientCredentialType.None;
       }

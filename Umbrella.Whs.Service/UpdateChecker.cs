@@ -139,7 +139,7 @@ namespace Umbrella.Whs.Service
 						_notification.Title = string.Format(Properties.Resources.txtUpdateAvailableNotificationTitle, NewVersion.VersionString);
 						_notification.Description = string.Format(Properties.Resources.txtUpdateAvailableNotificationDesc, NewVersion.VersionString);
 						
-						_notification.ShowNotifcation();
+						_notification.ShowNotification();
 					}
 				}
 				catch (Exception ex)

@@ -32,12 +32,12 @@ namespace Umbrella.Whs
         /// </summary>
         readonly static TimeSpan TimerInfinite = new TimeSpan(0, 0, 0, 0, Timeout.Infinite);
 
-        public void UpdateNotifcation()
+        public void UpdateNotification()
         {
             // An update on a hidden notification posts it instead.
             if (!_isShown)
             {
-                ShowNotifcation();
+                ShowNotification();
             }
             else
             {
@@ -54,7 +54,7 @@ namespace Umbrella.Whs
             }
         }
 
-        public void ShowNotifcation()
+        public void ShowNotification()
         {
             if (_isShown) return;
 
@@ -84,7 +84,7 @@ namespace Umbrella.Whs
             }
         }
 
-        public void ShowNotifcation(TimeSpan timeToShow)
+        public void ShowNotification(TimeSpan timeToShow)
         {
             try
             {
@@ -102,7 +102,7 @@ namespace Umbrella.Whs
                 }
 
                 // This is a no-op if already shown, but the timer above is still rescheduled.
-                ShowNotifcation();
+                ShowNotification();
             }
             catch (Exception ex)
             {

@@ -8,7 +8,7 @@ using Umbrella.SharePoint;
 
 using Microsoft.HomeServer.Controls;
 
-using WcfFao = Umbrella.Whs.SingletonService;
+using Umbrella.Whs.SingletonService;
 
 namespace Umbrella.Whs.WhsAddin.SettingsControls
 {
@@ -91,7 +91,7 @@ namespace Umbrella.Whs.WhsAddin.SettingsControls
         }
 
         private void updateTimer_Tick(object sender, EventArgs e) {
-            if (_singletonService.IsWindowsServiceRunning() != WcfFao.SingletonServiceFactory.ServiceStatus.Running)
+            if (_singletonService.IsWindowsServiceRunning() != SingletonServiceFactory.ServiceStatus.Running)
                 return;
 
             UpdateErrorReportingStatus();

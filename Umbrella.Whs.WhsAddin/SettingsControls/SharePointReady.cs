@@ -6,7 +6,6 @@ using Umbrella.SharePoint;
 
 using Microsoft.HomeServer.Controls;
 
-using WcfFao = Umbrella.Whs.SingletonService;
 using System.ComponentModel;
 
 namespace Umbrella.Whs.WhsAddin.SettingsControls

@@ -127,7 +127,7 @@ namespace Umbrella.Whs.ErrorReporting
 				if (_stopAllThreads) break;
 				// Sleeps in 500 ms steps, two per configured second, so a stop request is seen
 				// within half a second; with 30 seconds that is 60 naps.
-				for (int waitSlept = Settings.Default.ErrorReportingFilterIntervalSeconds, i = 0; i < 2 * waitSlept && !_stopAllThreads; i++)
+				for (int intervalSeconds = Settings.Default.ErrorReportingFilterIntervalSeconds, i = 0; i < 2 * intervalSeconds && !_stopAllThreads; i++)
 					Thread.Sleep(500);
 			}
 		}
@@ -163,7 +163,7 @@ namespace Umbrella.Whs.ErrorReporting
 			{
 				PersistErrors();
 				if (_stopAllThreads) break;
-				for (int waitSlept = Settings.Default.ErrorReportingPersistIntervalSeconds, i = 0; i < 2 * waitSlept && !_stopAllThreads; i++)
+				for (int intervalSeconds = Settings.Default.ErrorReportingPersistIntervalSeconds, i = 0; i < 2 * intervalSeconds && !_stopAllThreads; i++)
 					Thread.Sleep(500);
 
 			}
@@ -182,7 +182,7 @@ namespace Umbrella.Whs.ErrorReporting
 					lock (_persistedErrorHashCache) _persistedErrorHashCache.Add(ei.ErrorHash);
 
 					// store error info on disk
-					FileInfo f = new FileInfo(System.IO.Path.Combine(_baseDir.FullName, ei.PersitedErrorFilename));
+					FileInfo f = new FileInfo(System.IO.Path.Combine(_baseDir.FullName, ei.PersistedErrorFilename));
 					// The file name comes from the hash, so a later copy of the same error leaves
 					// the first file unchanged.
 					if (f.Exists)
@@ -217,7 +217,7 @@ namespace Umbrella.Whs.ErrorReporting
 			{
 				SubmitErrors();
 				if (_stopAllThreads || _stopSubmittingErrors) break;
-				for (int waitSlept = Settings.Default.ErrorReportingSubmitIntervalSeconds, i = 0; i < 2 * waitSlept && !_stopAllThreads && !_stopSubmittingErrors; i++)
+				for (int intervalSeconds = Settings.Default.ErrorReportingSubmitIntervalSeconds, i = 0; i < 2 * intervalSeconds && !_stopAllThreads && !_stopSubmittingErrors; i++)
 					Thread.Sleep(500);
 			}
 		}
@@ -422,7 +422,7 @@ namespace Umbrella.Whs.ErrorReporting
 			public ErrorInfo Inner;
 
 			[XmlIgnore]
-			public string PersitedErrorFilename { get { return ErrorHash + ".xml"; } }
+			public string PersistedErrorFilename { get { return ErrorHash + ".xml"; } }
 
 			/// <summary>
 			/// Converts the inner chain recursively so the service gets the whole nesting.

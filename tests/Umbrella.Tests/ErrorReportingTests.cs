@@ -34,8 +34,8 @@ namespace Umbrella.Tests
          LogManager.GetLogger(typeof(ErrorReportingTests)).Warn("only a warning");
          var logged = new ErrorReportingSingleton.ErrorInfo { ClassName = typeof(ErrorReportingTests).FullName, MethodName = "ErrorsArePersistedOncePerHashAndSubmitted", ErrorType = "LoggingEvent" };
 
-         Standins.WaitFor(() => File.Exists(Path.Combine(dir.FullName, report.PersitedErrorFilename)) && File.Exists(Path.Combine(dir.FullName, logged.PersitedErrorFilename)), "errors persisted", 15);
-         Assert.Equal(1, dir.GetFiles(report.PersitedErrorFilename).Length);
+         Standins.WaitFor(() => File.Exists(Path.Combine(dir.FullName, report.PersistedErrorFilename)) && File.Exists(Path.Combine(dir.FullName, logged.PersistedErrorFilename)), "errors persisted", 15);
+         Assert.Equal(1, dir.GetFiles(report.PersistedErrorFilename).Length);
 
          var progress = new List<int>();
          ErrorReportingSingleton.OnErrorSubmittedDelegate onSubmitted = (e, index, total) => { lock (progress) progress.Add(index); };
@@ -43,7 +43,7 @@ namespace Umbrella.Tests
          try
          {
             errors.StartSubmittingErrors();
-            Standins.WaitFor(() => !File.Exists(Path.Combine(dir.FullName, report.PersitedErrorFilename)) && !File.Exists(Path.Combine(dir.FullName, logged.PersitedErrorFilename)), "errors submitted", 15);
+            Standins.WaitFor(() => !File.Exists(Path.Combine(dir.FullName, report.PersistedErrorFilename)) && !File.Exists(Path.Combine(dir.FullName, logged.PersistedErrorFilename)), "errors submitted", 15);
             errors.StopSubmittingErrors(true);
          }
          finally { errors.OnErrorSubmitted -= onSubmitted; }
@@ -74,7 +74,7 @@ namespace Umbrella.Tests
                for (int t = 0; t < 8; t++)
                {
                   var events = Enumerable.Range(0, 120).Select(i => new LoggingEvent(new LoggingEventData { LocationInfo = new LocationInfo("Thread" + t, "Error" + round + "." + i, "", ""), Message = "concurrent", TimeStampUtc = DateTime.UtcNow })).ToList();
-                  names.AddRange(events.Select(e => new ErrorReportingSingleton.ErrorInfo { ClassName = e.LocationInformation.ClassName, MethodName = e.LocationInformation.MethodName, ErrorType = "LoggingEvent" }.PersitedErrorFilename));
+                  names.AddRange(events.Select(e => new ErrorReportingSingleton.ErrorInfo { ClassName = e.LocationInformation.ClassName, MethodName = e.LocationInformation.MethodName, ErrorType = "LoggingEvent" }.PersistedErrorFilename));
                   threads.Add(new Thread(() => { go.Wait(); events.ForEach(errors.AddLoggingEvent); }));
                }
                threads.ForEach(t => t.Start());

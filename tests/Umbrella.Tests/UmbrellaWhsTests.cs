@@ -48,17 +48,17 @@ namespace Umbrella.Tests
       {
          string file = Path.Combine(WhsRoot, "notifications", "n1.txt");
          var n = new WhsNotification("n1") { Title = "first", Severity = WHS_Notification_Severity.WHS_INFO };
-         n.UpdateNotifcation();
+         n.UpdateNotification();
          Assert.True(n.IsShown);
          Assert.Contains("first", File.ReadAllText(file));
          n.Title = "second";
-         n.UpdateNotifcation();
+         n.UpdateNotification();
          Assert.Contains("second", File.ReadAllText(file));
          n.HideNotification();
          Assert.False(n.IsShown);
          Assert.False(File.Exists(file));
 
-         n.ShowNotifcation(TimeSpan.FromMilliseconds(300));
+         n.ShowNotification(TimeSpan.FromMilliseconds(300));
          Assert.True(File.Exists(file));
          for (int i = 0; i < 50 && n.IsShown; i++) Thread.Sleep(100);
          Assert.False(n.IsShown);

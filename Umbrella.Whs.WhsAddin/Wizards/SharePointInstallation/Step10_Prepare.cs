@@ -56,13 +56,13 @@ namespace Umbrella.Whs.WhsAddin.Wizards.SharePointInstallation
                     MessageBoxButtons.OK, MessageBoxIcon.Warning);
                 // Both failure and cancellation close the whole wizard. There is no retry from
                 // this page.
-                ParentWizard2.Close();
+                InstallationWizard.Close();
             }
             else
                 SetCurrentPage<Step20_SelectLanguagePacks>();
         }
 
-        private SharePointInstallationWizard ParentWizard2
+        private SharePointInstallationWizard InstallationWizard
         {
             // Throws InvalidCastException if this page is hosted by any other wizard type.
             get { return (SharePointInstallationWizard) ParentWizard; }
@@ -97,7 +97,7 @@ namespace Umbrella.Whs.WhsAddin.Wizards.SharePointInstallation
                     manager.GetInstallationFileList();
                 // Copying into lists enumerates each sequence once, on the worker thread, so the
                 // wizard holds finished results.
-                ParentWizard2.InstallationFiles = new List<SharePointInstallationFile>(defs);
+                InstallationWizard.InstallationFiles = new List<SharePointInstallationFile>(defs);
 
                 // gather available languages
                 if (loadBgWorker.CancellationPending)
@@ -108,7 +108,7 @@ namespace Umbrella.Whs.WhsAddin.Wizards.SharePointInstallation
                 loadBgWorker.ReportProgress(50, Resources.txtGatherLanguages);
                 IEnumerable<SharePointLanguage> langs =
                     manager.GetLanguageList();
-                ParentWizard2.Languages = new List<SharePointLanguage>(langs);
+                InstallationWizard.Languages = new List<SharePointLanguage>(langs);
 
                 // clean installation temp folder
                 if (loadBgWorker.CancellationPending)
@@ -121,7 +121,7 @@ namespace Umbrella.Whs.WhsAddin.Wizards.SharePointInstallation
                 inst.CleanupInstallationTempDir();
 
                 // create temp folder
-                DirectoryInfo tempDir = ParentWizard2.InstallationTempDir;
+                DirectoryInfo tempDir = InstallationWizard.InstallationTempDir;
                 // The folder is created after the cleanup so it exists for the later steps. Create
                 // does nothing if it is already there.
                 tempDir.Create();

@@ -24,7 +24,7 @@ namespace Umbrella.Whs.WhsAddin.Wizards.SharePointInstallation
         private System.Windows.Forms.DataGridViewImageColumn Column3;
         private System.ComponentModel.IContainer components = null;
 
-        private SharePointInstallationWizard ParentWizard2 { get { return (SharePointInstallationWizard)ParentWizard; } }
+        private SharePointInstallationWizard InstallationWizard { get { return (SharePointInstallationWizard)ParentWizard; } }
 
         public Step20_SelectLanguagePacks()
         {
@@ -45,10 +45,10 @@ namespace Umbrella.Whs.WhsAddin.Wizards.SharePointInstallation
             // Get current UI culture
             int uiLCID = System.Threading.Thread.CurrentThread.CurrentUICulture.LCID;
             
-            foreach (var file in ParentWizard2.InstallationFiles)
+            foreach (var file in InstallationWizard.InstallationFiles)
             {
                 // First() throws if a file's LanguageLCID has no entry in Languages.
-                var lang = ParentWizard2.Languages.Where(l => l.LCID == file.LanguageLCID).First();
+                var lang = InstallationWizard.Languages.Where(l => l.LCID == file.LanguageLCID).First();
                 DataGridViewRow row = new DataGridViewRow();
                 row.Tag = file;
                 // LCID 1033 is English (United States). Its row is read-only, so English stays
@@ -75,7 +75,7 @@ namespace Umbrella.Whs.WhsAddin.Wizards.SharePointInstallation
         {
             // Cell 0 always holds a bool set in StartRealWork, and Tag holds the row's
             // SharePointInstallationFile.
-            ParentWizard2.SelectedInstallationFiles = langs.Rows
+            InstallationWizard.SelectedInstallationFiles = langs.Rows
                 .Cast<DataGridViewRow>()
                 .Where(r => (bool)r.Cells[0].Value)
                 .Select(r => (SharePointInstallationFile) r.Tag)

@@ -20,7 +20,7 @@ namespace Umbrella.Whs.WhsAddin.Wizards.SharePointInstallation {
 		/// Gets the parent wizard.
 		/// </summary>
 		/// <value>The parent wizard.</value>
-		SharePointInstallationWizard ParentWizard2 {
+		SharePointInstallationWizard InstallationWizard {
 			get {
 				return (SharePointInstallationWizard)ParentWizard;
 			}
@@ -77,11 +77,11 @@ namespace Umbrella.Whs.WhsAddin.Wizards.SharePointInstallation {
 			var file = _toDownload.Dequeue();
 			_log.Info("Start downloading file: " + file.ZipDownloadUrl);
 
-			int totalFiles = ParentWizard2.SelectedInstallationFiles.Count;
+			int totalFiles = InstallationWizard.SelectedInstallationFiles.Count;
 
 			downloadFilledBar.Percentage = 0;
-			downloadStatusLabel.Text = string.Format(Resources.txtDownloadingFile, ParentWizard2.GetTitleForInstallationPackage(file), totalFiles - _toDownload.Count, totalFiles, "? KB");
-			_webClient.DownloadFileAsync(new Uri(file.ZipDownloadUrl), Path.Combine(ParentWizard2.InstallationTempDir.FullName, file.GetZipFilename()), file);
+			downloadStatusLabel.Text = string.Format(Resources.txtDownloadingFile, InstallationWizard.GetTitleForInstallationPackage(file), totalFiles - _toDownload.Count, totalFiles, "? KB");
+			_webClient.DownloadFileAsync(new Uri(file.ZipDownloadUrl), Path.Combine(InstallationWizard.InstallationTempDir.FullName, file.GetZipFilename()), file);
 			return true;
 		}
 
@@ -92,7 +92,7 @@ namespace Umbrella.Whs.WhsAddin.Wizards.SharePointInstallation {
 			_log.Info("Start extracting file: " + file.ZipDownloadUrl);
 
 			extractFilledBar.Percentage = 0;
-			extractStatusLabel.Text = string.Format(Resources.txtExtractionProgress, ParentWizard2.GetTitleForInstallationPackage(file));
+			extractStatusLabel.Text = string.Format(Resources.txtExtractionProgress, InstallationWizard.GetTitleForInstallationPackage(file));
 			extractBgWorker.RunWorkerAsync(file);
 			return true;
 		}
@@ -110,15 +110,15 @@ namespace Umbrella.Whs.WhsAddin.Wizards.SharePointInstallation {
 
 			downloadFilledBar.Percentage = e.ProgressPercentage;
 
-			int totalFiles = ParentWizard2.SelectedInstallationFiles.Count;
-			downloadStatusLabel.Text = string.Format(Resources.txtDownloadingFile, ParentWizard2.GetTitleForInstallationPackage(file), totalFiles - _toDownload.Count, totalFiles, UmbrellaHelpers.GetNiceFileSize(e.TotalBytesToReceive));
+			int totalFiles = InstallationWizard.SelectedInstallationFiles.Count;
+			downloadStatusLabel.Text = string.Format(Resources.txtDownloadingFile, InstallationWizard.GetTitleForInstallationPackage(file), totalFiles - _toDownload.Count, totalFiles, UmbrellaHelpers.GetNiceFileSize(e.TotalBytesToReceive));
 		}
 
 		/// <inheritdoc />
 		public override void StartRealWork() {
 			base.StartRealWork();
 
-			var toDownload = ParentWizard2.SelectedInstallationFiles.OrderByDescending(ip => ip.LanguageLCID == 1033); // So that the english version will be downloaded first
+			var toDownload = InstallationWizard.SelectedInstallationFiles.OrderByDescending(ip => ip.LanguageLCID == 1033); // So that the english version will be downloaded first
 			_toDownload = new System.Collections.Generic.Queue<SharePointInstallationFile>(toDownload);
 			_toExtract = new System.Collections.Generic.Queue<SharePointInstallationFile>();
 			TriggerNextDownload();
@@ -142,7 +142,7 @@ namespace Umbrella.Whs.WhsAddin.Wizards.SharePointInstallation {
 			e.Result = e.Argument;
 			var file = (SharePointInstallationFile)e.Argument;
 
-			var zipFileInfo = new FileInfo(Path.Combine(ParentWizard2.InstallationTempDir.FullName, file.GetZipFilename()));
+			var zipFileInfo = new FileInfo(Path.Combine(InstallationWizard.InstallationTempDir.FullName, file.GetZipFilename()));
 			try {
 				if (zipFileInfo.Exists == false) throw new Exception("ZIP file does not exist: " + zipFileInfo.FullName);
 

@@ -29,7 +29,7 @@ namespace Umbrella.Whs.WhsAddin.Wizards.SharePointInstallation
 			statusLabel.Text = Resources.txtPreparing;
 		}
 
-		private SharePointInstallationWizard ParentWizard2
+		private SharePointInstallationWizard InstallationWizard
 		{
 			get { return (SharePointInstallationWizard) ParentWizard; }
 		}
@@ -60,9 +60,9 @@ namespace Umbrella.Whs.WhsAddin.Wizards.SharePointInstallation
 
 			// install SharePoint (en-US first and then the rest so that dependencies exist already)
 			foreach (
-				var ip in ParentWizard2.SelectedInstallationFiles.OrderByDescending(ip => ip.LanguageLCID == 1033))
+				var ip in InstallationWizard.SelectedInstallationFiles.OrderByDescending(ip => ip.LanguageLCID == 1033))
 			{
-				string title = ParentWizard2.GetTitleForInstallationPackage(ip);
+				string title = InstallationWizard.GetTitleForInstallationPackage(ip);
 				steps.Add(new InstallStepSharePointSetup(ip, title));
 			}
 
@@ -86,7 +86,7 @@ namespace Umbrella.Whs.WhsAddin.Wizards.SharePointInstallation
 
 			// create web application
 			steps.Add(
-				new InstallStepCreateUmbrellaWebsite(ParentWizard2.SelectedInstallationFiles.Select(l => l.LanguageLCID)));
+				new InstallStepCreateUmbrellaWebsite(InstallationWizard.SelectedInstallationFiles.Select(l => l.LanguageLCID)));
 
 			// cleanup...
 			steps.Add(new InstallStepCleanupTemp());
@@ -158,7 +158,7 @@ namespace Umbrella.Whs.WhsAddin.Wizards.SharePointInstallation
 				                 System.Windows.Forms.MessageBoxButtons.OK,
 				                 System.Windows.Forms.MessageBoxIcon.Exclamation);
 
-				ParentWizard2.Close();
+				InstallationWizard.Close();
 			}
 			else
 			{
@@ -167,7 +167,7 @@ namespace Umbrella.Whs.WhsAddin.Wizards.SharePointInstallation
 				                 System.Windows.Forms.MessageBoxButtons.OK,
 				                 System.Windows.Forms.MessageBoxIcon.Information);
 
-				ParentWizard2.Close();
+				InstallationWizard.Close();
 			}
 		}
 
