@@ -121,7 +121,7 @@ namespace Umbrella.SharePoint
             {
                 // create extended website 
                 SPWebApplication umbApp = CreateNewWebApplication(UmbrellaWebsiteUrl);
-                umbApp.Properties[PropertyUmbrellaReleaseId] = 3;
+                umbApp.Properties[PropertyUmbrellaReleaseId] = UmbrellaVersion.VersionId;
                 umbApp.Update();
 
                 // deploy solution
@@ -392,7 +392,7 @@ namespace Umbrella.SharePoint
                 builder.ApplicationPoolPassword = spacct.Password;
                 builder.AllowAnonymousAccess = false;
                 builder.UseNTLMExclusively = true;
-                builder.SearchServiceInstance = (SPSearchServiceInstance)((this.SearchService as SPSearchService).Instances)[String.Empty];
+                builder.SearchServiceInstance = (SPSearchServiceInstance)SearchService.Instances[String.Empty];
 
                 SPWebApplication webApp = builder.Create();
                 

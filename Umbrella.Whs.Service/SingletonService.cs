@@ -26,8 +26,7 @@ namespace Umbrella.Whs.Service
 			{
 				// The first access to Instance constructs the checker, which also starts its
 				// timer.
-				var c = UpdateChecker.Instance;
-				return c.LastCheck;
+				return UpdateChecker.Instance.LastCheck;
 			}
 			catch(Exception ex)
 			{
@@ -40,8 +39,7 @@ namespace Umbrella.Whs.Service
 		{
 			try
 			{
-				var c = UpdateChecker.Instance;
-				return c.NewVersion;
+				return UpdateChecker.Instance.NewVersion;
 			}
 			catch(Exception ex)
 			{

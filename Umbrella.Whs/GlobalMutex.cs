@@ -29,21 +29,19 @@ namespace Umbrella.Whs
 
 		public GlobalMutex(Guid id)
 		{
+			// "N" format gives 32 hex digits without dashes, so each Guid maps to exactly one
+			// name.
+			string mid = "Global\\" + id.ToString("N");
+			try
 			{
-				// "N" format gives 32 hex digits without dashes, so each Guid maps to exactly one
-				// name.
-				string mid = "Global\\" + id.ToString("N");
-				try
-				{
-					// Modify is the right that ReleaseMutex needs.
-					_mutex = Mutex.OpenExisting(mid, MutexRights.TakeOwnership | MutexRights.Synchronize | MutexRights.Modify);
-				}
-				catch (WaitHandleCannotBeOpenedException)
-				{
-					bool first;
-					// Created without initial ownership; only a lock block holds the mutex.
-					_mutex = new Mutex(false, mid, out first, _security);
-				}
+				// Modify is the right that ReleaseMutex needs.
+				_mutex = Mutex.OpenExisting(mid, MutexRights.TakeOwnership | MutexRights.Synchronize | MutexRights.Modify);
+			}
+			catch (WaitHandleCannotBeOpenedException)
+			{
+				bool first;
+				// Created without initial ownership; only a lock block holds the mutex.
+				_mutex = new Mutex(false, mid, out first, _security);
 			}
 		}
 
@@ -74,7 +72,7 @@ namespace Umbrella.Whs
 		/// <summary>
 		/// One millisecond is 10000 ticks, so 250 becomes 2,500,000 ticks.
 		/// </summary>
-		public TryLockUsing TryLock(int tryForMilliSeconds) { return new TryLockUsing(this, new TimeSpan(10000L * tryForMilliSeconds)); }
+		public TryLockUsing TryLock(int tryForMilliSeconds) { return new TryLockUsing(this, new TimeSpan(TimeSpan.TicksPerMillisecond * tryForMilliSeconds)); }
 
 		public class TryLockUsing : ILockUsing
 		{

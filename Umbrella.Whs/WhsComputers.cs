@@ -134,8 +134,7 @@ namespace Umbrella.Whs
 			// sort first.
 			listEntries.Sort((a, b) => a.Name.CompareTo(b.Name));
 			// Read-only wrapper so callers cannot change the list.
-			IList<ClientEntry> listEntriesEnum = listEntries.AsReadOnly();
-			return listEntriesEnum;
+			return listEntries.AsReadOnly();
 		}
 
 		private readonly WHSInfo _info;

@@ -18,9 +18,9 @@ namespace Umbrella.Whs.WhsAddin.SettingsControls
             {
                 InitializeComponent();
 
-                // The version text is a fixed literal placed into the resource format, not read
+                // The version text comes from UmbrellaVersion placed into the resource format, not
                 // from the assembly.
-                aboutVersionTextLabel.Text = string.Format(Properties.Resources.txtAboutVersionText, "0.0.1.5 CTP1 (offline)");
+                aboutVersionTextLabel.Text = string.Format(Properties.Resources.txtAboutVersionText, UmbrellaVersion.VersionString);
                 // A failure reading the instance ID falls to the catch below and aborts
                 // construction.
                 instanceId.Text = UmbrellaRegistry.GetInstanceId().ToString();
