@@ -8,8 +8,6 @@ namespace Umbrella.Whs.WhsAddin.Wizards.SharePointInstallation {
     class InstallStepSharePointSetup : IInstallStep {
         #region fields
         private InstallationPackagesManager _ipm = new InstallationPackagesManager();
-        #endregion
-        #region fields
         private SharePointInstallationFile _ip;
         private string _title;
         private int _weight;
